@@ -1,0 +1,11 @@
+namespace ZalteVo
+{
+	/// <summary>
+	/// Search or movement direction through text.
+	/// </summary>
+	internal enum Direction
+	{
+		Forward,
+		Reverse
+	}
+}
