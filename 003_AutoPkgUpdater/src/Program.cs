@@ -44,7 +44,7 @@ namespace AutoPkgUpdater
             Target = args[1];
             UpdatePath = args[2];
             String sAppName = Application.ExecutablePath;
-            LanguageUtility.ConfigRunLanguage(string.Format("{0}\\AutoPkgManager.exe",sAppName.Substring(0, sAppName.LastIndexOf("\\"))) );
+            LanguageUtility.ConfigRunLanguage(string.Format("{0}\\AutoPkgManager.exe",System.IO.Path.GetDirectoryName(sAppName)) );
         }
         /// <summary>
         /// One argument is passed unquoted, while two or more are each wrapped in quotes. Quotes
