@@ -25,7 +25,15 @@ namespace AutoPkgManager
             // The buffer holds 2560 characters; longer values come back cut off.
             string str = "";
             StringBuilder retVal = new StringBuilder(2560);
-            GetPrivateProfileString(sSection, sKey, "", retVal, 2560, sIniFilePath);
+            try
+            {
+                GetPrivateProfileString(sSection, sKey, "", retVal, 2560, sIniFilePath);
+            }
+            catch (System.DllNotFoundException)
+            {
+                // No kernel32 (Mono on Linux): the same lookup in managed code.
+                retVal.Append(ReadValue(sIniFilePath, sSection, sKey));
+            }
             str = retVal.ToString();
             if (string.IsNullOrEmpty(str))
             {
@@ -34,6 +42,31 @@ namespace AutoPkgManager
                 MessageBox.Show("ini文件中" + sSection + " " + sKey + "内容为空");
             }
             return str;
+        }
+
+        /// <summary>
+        /// The value of the key in the section (both without regard to case), or "".
+        /// </summary>
+        static string ReadValue(string sIniFilePath, string sSection, string sKey)
+        {
+            if (!System.IO.File.Exists(sIniFilePath))
+            {
+                return "";
+            }
+            bool bInSection = false;
+            foreach (string sLine in System.IO.File.ReadAllLines(sIniFilePath))
+            {
+                string sText = sLine.Trim();
+                if (sText.StartsWith("[") && sText.EndsWith("]"))
+                {
+                    bInSection = string.Equals(sText.Substring(1, sText.Length - 2).Trim(), sSection, System.StringComparison.OrdinalIgnoreCase);
+                }
+                else if (bInSection && sText.IndexOf('=') > 0 && string.Equals(sText.Substring(0, sText.IndexOf('=')).Trim(), sKey, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return sText.Substring(sText.IndexOf('=') + 1).Trim();
+                }
+            }
+            return "";
         }
 
         //设置-修改INI文件特定块的特定变量值

@@ -18,6 +18,7 @@ namespace AutoPkgManager
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstallForm));
             this.panel1 = new System.Windows.Forms.Panel();
             this.NextBtn = new System.Windows.Forms.Button();
+            this.CancelBtn = new System.Windows.Forms.Button();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.groupBox1.SuspendLayout();
             this.SuspendLayout();
@@ -37,9 +38,16 @@ namespace AutoPkgManager
             this.NextBtn.UseVisualStyleBackColor = false;
             this.NextBtn.Click += new System.EventHandler(this.NextBtn_Click);
             // 
+            // CancelBtn
+            // 
+            resources.ApplyResources(this.CancelBtn, "CancelBtn");
+            this.CancelBtn.Name = "CancelBtn";
+            this.CancelBtn.Click += new System.EventHandler(this.CancelBtn_Click);
+            // 
             // groupBox1
             // 
             this.groupBox1.Controls.Add(this.NextBtn);
+            this.groupBox1.Controls.Add(this.CancelBtn);
             resources.ApplyResources(this.groupBox1, "groupBox1");
             this.groupBox1.Name = "groupBox1";
             this.groupBox1.TabStop = false;
@@ -63,6 +71,7 @@ namespace AutoPkgManager
 
         private System.Windows.Forms.Panel panel1;
         private System.Windows.Forms.Button NextBtn;
+        private System.Windows.Forms.Button CancelBtn;
         private System.Windows.Forms.GroupBox groupBox1;
     }
 }

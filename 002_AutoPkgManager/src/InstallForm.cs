@@ -53,7 +53,7 @@ namespace AutoPkgManager
             _sourcePackPath = sSrcPackPath;
             string tempPath = Common.GetTempPath();
             FileHelp.CopyFile(sSrcPackPath, tempPath);
-            string destPackPath = tempPath + sSrcPackPath.Substring(sSrcPackPath.LastIndexOf('\\') + 1);
+            string destPackPath = tempPath + sSrcPackPath.Substring(sSrcPackPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 
             // Replace acts on every occurrence, so a path that contains "autopkg" elsewhere is
             // changed there too.
@@ -188,7 +188,7 @@ namespace AutoPkgManager
                         NextBtn.Enabled = false;
                         string strProcessPath = filePath;
                         string fullPath = Application.ExecutablePath;
-                        string strAppPath = fullPath.Substring(0, fullPath.LastIndexOf("\\"));
+                        string strAppPath = Path.GetDirectoryName(fullPath);
                         string strPkgPath = _sourcePackPath;
                         Program.SwitchToProcess(string.Format("{0}\\AutoPkgUpdater.exe ", strAppPath), new string[] { strProcessPath, strAppPath, strPkgPath });
                     }

@@ -211,7 +211,7 @@ namespace AutoPkgManager
                     }
                 }
 
-                FileHelp.CopyDirectory(source, target);
+                FileHelp.CopyDirectory(source, target, true);
             }
         }
 
@@ -326,8 +326,8 @@ namespace AutoPkgManager
                                 // The match must be a whole path segment, "\Option\". Otherwise
                                 // the file is skipped entirely and is not installed. Index 0 would
                                 // throw, because Substring(-1) is out of range.
-                                string path1 = fi.sUpdatePath.Substring(index - 1, 1);
-                                string path2 = fi.sUpdatePath.Substring(index + 6, 1);
+                                string path1 = fi.sUpdatePath.Replace('/', '\\').Substring(index - 1, 1);
+                                string path2 = fi.sUpdatePath.Replace('/', '\\').Substring(index + 6, 1);
                                 if (!(path1 == "\\" && path2 == "\\")) continue;
                                 // Replace acts on every "opt" in the path, not just the extension.
                                 // A folder name containing "opt" would also change and send the
@@ -351,7 +351,7 @@ namespace AutoPkgManager
                             {
                                 // The target is the folder that contains the install path. The
                                 // file keeps its own name there.
-                                FileHelp.CopyFile(fi.sUpdatePath, fi.sInstallPath.Remove(fi.sInstallPath.LastIndexOf('\\')));
+                                FileHelp.CopyFile(fi.sUpdatePath, fi.sInstallPath.Remove(fi.sInstallPath.LastIndexOfAny(new[] { '\\', '/' })));
                             }
                             SetInstallNote(fi.sBackupPath, fi.sInstallPath);
 
@@ -486,7 +486,7 @@ namespace AutoPkgManager
 
             foreach (string sTopPath in Directory.GetFiles(_sUpdatePath))
             {
-                string sName = sTopPath.Substring(sTopPath.LastIndexOf(@"\") + 1);
+                string sName = sTopPath.Substring(sTopPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                 if (sName == "InstallFileDirectory.xml")
                 {
                     // The same field is overwritten by whichever of the two XMLs is listed last.
@@ -495,7 +495,7 @@ namespace AutoPkgManager
                     _Plat1 = _InstallDirDefine[_IniData.PlatType];
 
                     FilesInfo fi1 = new FilesInfo();
-                    fi1.sFileName = sTopPath.Substring(sTopPath.LastIndexOf(@"\") + 1);
+                    fi1.sFileName = sTopPath.Substring(sTopPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                     fi1.sUpdatePath = sTopPath;
                     fi1.sInstallPath = _sInstallPathHead + @"\" + @"AutoPkgManager\" + @"InstallFileDirectory.xml";
                     // Top-level files map one to one from the update root to the backup root.
@@ -513,7 +513,7 @@ namespace AutoPkgManager
                     _DeletePlat = _InstallDirDefine[_IniData.PlatType];
 
                     FilesInfo fi1 = new FilesInfo();
-                    fi1.sFileName = sTopPath.Substring(sTopPath.LastIndexOf(@"\") + 1);
+                    fi1.sFileName = sTopPath.Substring(sTopPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                     fi1.sUpdatePath = sTopPath;
                     fi1.sInstallPath = _sInstallPathHead + @"\" + @"AutoPkgManager\" + @"DeleteFileDirectory.xml";
                     fi1.sBackupPath = sTopPath.Replace(_sUpdatePath, _sBackupFilePath);
@@ -549,13 +549,13 @@ namespace AutoPkgManager
             foreach (string sSelfPath in Directory.GetFileSystemEntries(_sUpdatePath))
             {
                 //Do not record yourself to prevent exception when returning
-                if (sSelfPath.EndsWith(@"UpdatePackage\AutoPkgManager"))
+                if (sSelfPath.Replace('/', '\\').EndsWith(@"UpdatePackage\AutoPkgManager"))
                 {
                     continue;
                 }
                 if ((File.GetAttributes(sSelfPath) & FileAttributes.Directory) == FileAttributes.Directory)//Calculate relative paths
                 {
-                    string sPath = sSelfPath.Substring(sSelfPath.LastIndexOf(@"\") + 1);
+                    string sPath = sSelfPath.Substring(sSelfPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                     string sInstallPath = string.Empty;
                     if (sPath == "Option")
                     {
@@ -611,7 +611,7 @@ namespace AutoPkgManager
                             if (sFilePath.Contains(".keyb") || sFilePath.Contains(".menu") || sFilePath.Contains(".tbar"))
                             {
                                 FilesInfo fiSetting = new FilesInfo();
-                                fiSetting.sFileName = sFilePath.Substring(sFilePath.LastIndexOf(@"\") + 1);
+                                fiSetting.sFileName = sFilePath.Substring(sFilePath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                                 fiSetting.sUpdatePath = sFilePath;
                                 fiSetting.sInstallPath = sFilePath;
                                 // These entries have no package source. Their update and install
@@ -630,7 +630,7 @@ namespace AutoPkgManager
                 }
                 else
                 {
-                    string sFileName = sSelfPath.Substring(sSelfPath.LastIndexOf(@"\") + 1);
+                    string sFileName = sSelfPath.Substring(sSelfPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                     // The two directory XMLs were already added in the first pass.
                     if (sFileName != "InstallFileDirectory.xml" && sFileName != "DeleteFileDirectory.xml")
                     {
@@ -698,7 +698,7 @@ namespace AutoPkgManager
         private void AddFileInfoToBackupList(string file, string sDesPath, bool bFile, bool bIsDelete = false, bool bIsAdd = false)
         {
             FilesInfo fi = new FilesInfo();
-            fi.sFileName = file.Substring(file.LastIndexOf(@"\") + 1);
+            fi.sFileName = file.Substring(file.LastIndexOfAny(new[] { '\\', '/' }) + 1);
             fi.sUpdatePath = file;
             fi.sInstallPath = sDesPath;
             if (bIsDelete)
@@ -743,9 +743,9 @@ namespace AutoPkgManager
             {
                 LicenseFile licenseFile = new LicenseFile();
                 licenseFile.Name = fileInfo.sFileName;
-                licenseFile.Version = fileInfo.sParentPath.Substring(fileInfo.sParentPath.LastIndexOf('\\') + 1);
+                licenseFile.Version = fileInfo.sParentPath.Substring(fileInfo.sParentPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                 string LibraryFolder = Directory.GetParent(fileInfo.sParentPath).FullName;
-                licenseFile.LibName = LibraryFolder.Substring(LibraryFolder.LastIndexOf('\\') + 1);
+                licenseFile.LibName = LibraryFolder.Substring(LibraryFolder.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                 if (_LicenseFileList == null)
                 {
                     _LicenseFileList = new List<LicenseFile>();
@@ -780,8 +780,8 @@ namespace AutoPkgManager
                     {
                         if (Directory.Exists(fi.sInstallPath))
                         {
-                            FileHelp.CopyDirectory(fi.sInstallPath, fi.sBackupPath);
-                            FileHelp.DelectDir(fi.sInstallPath);
+                            FileHelp.CopyDirectory(fi.sInstallPath, fi.sBackupPath, true);
+                            FileHelp.DelectDir(fi.sInstallPath, "");
 
                             SaveBkFileInfo(nCount, fi);
                             string nProgressTxt = Properties.Resources.BackUp + fi.sBackupPath.Substring(fi.sBackupPath.LastIndexOf(@"\") + 1);
@@ -793,7 +793,7 @@ namespace AutoPkgManager
                     {
                         // A file marked for delete is removed right after it is copied, so a
                         // failed copy here can lose the file.
-                        FileHelp.CopyFile(fi.sInstallPath, fi.sBackupPath.Remove(fi.sBackupPath.LastIndexOf('\\')));
+                        FileHelp.CopyFile(fi.sInstallPath, fi.sBackupPath.Remove(fi.sBackupPath.LastIndexOfAny(new[] { '\\', '/' })));
                         FileHelp.DelFile(fi.sInstallPath);
                     }
                 }
@@ -803,7 +803,7 @@ namespace AutoPkgManager
                 {
                     if (!fi.bIsNew && !fi.bIsDelete)
                     {
-                        FileHelp.CopyFile(fi.sInstallPath, fi.sBackupPath.Remove(fi.sBackupPath.LastIndexOf('\\')));
+                        FileHelp.CopyFile(fi.sInstallPath, fi.sBackupPath.Remove(fi.sBackupPath.LastIndexOfAny(new[] { '\\', '/' })));
                     }
 
                     SaveBkFileInfo(nCount, fi);
@@ -828,7 +828,7 @@ namespace AutoPkgManager
                     {
                         if (path.Contains(".keyb") || path.Contains(".menu") || path.Contains(".tbar"))
                         {
-                            File.Delete(sInstallPath + "\\" + path.Substring(path.LastIndexOf(@"\") + 1));
+                            File.Delete(sInstallPath + "\\" + path.Substring(path.LastIndexOfAny(new[] { '\\', '/' }) + 1));
                         }
                     }
                 }
@@ -960,7 +960,7 @@ namespace AutoPkgManager
                 var curcodesys = _BkFileInfoDefine.DependencyVersion;//current choose codesys ininame
                 if (oldsoftwareversion != curcodesys)
                 {
-                    ShortcutHelper.DeleteShortcut(depver);
+                    ShortcutHelper.DeleteShortcut(depver, "");
                     ShortcutHelper.CreateShortcut(softPath, _BkFileInfoDefine.NewSoftWareName, _BkFileInfoDefine.NewProfileName);
                     if (_BkFileInfoDefine.PackageType != "1")
                     {
@@ -969,7 +969,7 @@ namespace AutoPkgManager
                     return;
                 }
             }
-            ShortcutHelper.DeleteShortcut(_BkFileInfoDefine.OldSoftWareName);
+            ShortcutHelper.DeleteShortcut(_BkFileInfoDefine.OldSoftWareName, "");
             ShortcutHelper.CreateShortcut(softPath, _BkFileInfoDefine.NewSoftWareName, _BkFileInfoDefine.NewProfileName);
             if (_BkFileInfoDefine.PackageType != "1")
             {
@@ -986,10 +986,10 @@ namespace AutoPkgManager
         {
             FileHelp.InitFileCnt(_sBackupPath, Properties.Resources.DeleteBKFile);
             FileHelp.OnUpdateProgress += OnSetProgress;
-            FileHelp.DelectDir(_sBackupPath);
+            FileHelp.DelectDir(_sBackupPath, "");
             string tempPath = Common.GetTempPath();
             FileHelp.InitFileCnt(tempPath, Properties.Resources.DeleteTemp);
-            FileHelp.DelectDir(tempPath);
+            FileHelp.DelectDir(tempPath, "");
             FileHelp.OnUpdateProgress -= OnSetProgress;
         }
 
@@ -1109,14 +1109,14 @@ namespace AutoPkgManager
                         }
                         else if (Directory.Exists(fi.sInstallPath))
                         {
-                            FileHelp.DelectDir(fi.sInstallPath);
+                            FileHelp.DelectDir(fi.sInstallPath, "");
                         }
                     }
                     else if (fi.bFile)
                     {
                         // Keeps the trailing backslash, unlike the install copy, so the target is
                         // still the containing folder.
-                        FileHelp.CopyFile(fi.sBackupPath, fi.sInstallPath.Remove(fi.sInstallPath.LastIndexOf("\\") + 1));
+                        FileHelp.CopyFile(fi.sBackupPath, fi.sInstallPath.Remove(fi.sInstallPath.LastIndexOfAny(new[] { '\\', '/' }) + 1));
                         string nProgressTxt = Properties.Resources.Return + fi.sFileName;
                         SetProgress((int)((nIndex * 100) / _BackupFileInfoList.Count), nProgressTxt);
                     }
@@ -1141,7 +1141,7 @@ namespace AutoPkgManager
                 foreach (FilesInfo fi in _BackupFileInfoList)
                 {
                     FileHelp.DelFile(fi.sBackupPath);
-                    FileHelp.DelectDir(fi.sBackupPath);
+                    FileHelp.DelectDir(fi.sBackupPath, "");
                     string nProgressTxt = Properties.Resources.DeleteBKFile + fi.sFileName;
                     SetProgress((int)((nIndex * 100) / _BackupFileInfoList.Count), nProgressTxt);
                     nIndex++;

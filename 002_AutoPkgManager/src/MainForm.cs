@@ -436,7 +436,7 @@ namespace AutoPkgManager
             //备份到temp文件夹中
             FileHelp.CopyFile(sSrcPackPath, sDesPackPath);
             //把.autopkg文件改为zip文件
-            string strInPath = sDesPackPath + sSrcPackPath.Substring(sSrcPackPath.LastIndexOf('\\') + 1);
+            string strInPath = sDesPackPath + sSrcPackPath.Substring(sSrcPackPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
             // Replace changes every "autopkg" in the whole path, not only the extension, so a temp
             // path or file name that contains "autopkg" elsewhere is changed too.
             string strPath = strInPath.Replace("autopkg", "zip");

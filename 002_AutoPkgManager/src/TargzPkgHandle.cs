@@ -1,6 +1,5 @@
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
-using Braneza.AutoUpdate;
 using Braneza.InoPro.InoLog;
 using System;
 using System.IO;

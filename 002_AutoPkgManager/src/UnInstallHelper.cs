@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Compression;
 using zip = ICSharpCode.SharpZipLib.Zip;
 
 namespace AutoPkgManager
@@ -57,7 +56,7 @@ namespace AutoPkgManager
                             {
                                 // The rebuilt path points at cacheItem itself. Every matching
                                 // cache file in the folder is deleted, not only the backed-up one.
-                                string cacheItemPath = strCachesFolderPath + "\\" + cacheItem.Substring(cacheItem.LastIndexOf('\\') + 1);
+                                string cacheItemPath = strCachesFolderPath + "\\" + cacheItem.Substring(cacheItem.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                                 //如果是快捷菜单则直接删除即可，不用理会更新包中也有此内容
                                 File.Delete(cacheItemPath);
                                 Braneza.InoPro.InoLog.Log.Info(string.Format("UnInstallHelper.StartUnInstall Delete ={0}",cacheItemPath));
@@ -160,7 +159,7 @@ namespace AutoPkgManager
                             sSrcFile = sSrcFile.Replace("Repository", "");
                         }
                     }
-                    else if (bkfile.InstallPath.Substring(bkfile.InstallPath.LastIndexOf(".")) == ".opt")
+                    else if (Path.GetExtension(bkfile.InstallPath) == ".opt")
                     {
                         sSrcFile = bkUpFileInfo.BackupFileDictionary + @"\Option\" + bkfile.FileName;
                     }
