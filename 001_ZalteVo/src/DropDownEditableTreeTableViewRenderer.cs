@@ -10,7 +10,6 @@ namespace ZalteVo
     using System;
     using System.Drawing;
 
-    using PInvoke;
     
     /// <summary>
     /// Label renderer that displays a default entry text in place of the default value.

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using _3S.CoDeSys.Utilities;
 using UT;
-using UTC;
 
 namespace ZalteVo
 {

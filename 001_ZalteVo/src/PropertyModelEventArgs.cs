@@ -1,6 +1,5 @@
 namespace ZalteVo
 {
-	using Utilities;
 
 	#region delegates
 	/// <summary>

@@ -1,6 +1,5 @@
 using System;
 
-using _3S.CoDeSys.DeviceObject;
 using System.Drawing;
 using _3S.CoDeSys.UtilitiesContrib;
 

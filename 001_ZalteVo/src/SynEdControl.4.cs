@@ -11,16 +11,12 @@ using System.Drawing.Imaging;
 
 using System.Windows.Forms;
 
-using _3S.CoDeSys.Controls;
 
-using _3S.CoDeSys.UndocKit;
 
 using _3S.CoDeSys.Utilities;
 using System.ComponentModel;
 
-using Sydanex.CmpAppFormImplementation;
 
-using _3S.CoDeSys.PLCInterface;
 using System.ComponentModel.Design;
 
 

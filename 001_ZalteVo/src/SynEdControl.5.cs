@@ -6,9 +6,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
 using System.Reflection.Emit;
-using Utilities.Extensions;
-using ControlsContrib;
-using UtilitiesContrib;
 using _3S.CoDeSys.Utilities;
 using _3S.CoDeSys.PInvoke;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using _3S.ElreVia.PInvoke;
+using _3S.CoDeSys.PInvoke;
 
 namespace ZalteVo {
 	public class SyntaxStyle : IDisposable {

@@ -251,7 +251,7 @@ namespace ZalteVo
 			bool bDoNotEdit = false;
 			// The editor can return a control but still signal through bDoNotEdit that no edit
 			// should stay open.
-			Control editControl = cellEditor.BeginEdit(this, nRow, nColumn, out bDoNotEdit);
+			Control editControl = cellEditor.BeginEdit(this, nRow, nColumn, ref bDoNotEdit);
 
 			if (editControl == null)
 				return false;

@@ -273,7 +273,7 @@ namespace ZalteVo
       if ( _ehItemDrag != null )
       {
         Object[] args = { this, e };
-        _ehItemDrag( args );
+        _ehItemDrag.Invoke( args );
       }
     } // OnItemDrag
 
@@ -282,7 +282,7 @@ namespace ZalteVo
       if ( _ehMouseUp != null )
       {
         Object[] args = { this, e };
-        _ehMouseUp( args );
+        _ehMouseUp.Invoke( args );
       }
     } // OnMouseUpInView
 
@@ -291,7 +291,7 @@ namespace ZalteVo
       if ( _ehSelectedIndexChanged != null )
       {
         Object[] args = { this, e };
-        _ehSelectedIndexChanged( args );
+        _ehSelectedIndexChanged.Invoke( args );
       }
     } // OnSelectedIndexChanged
     

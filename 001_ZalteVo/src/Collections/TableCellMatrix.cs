@@ -1,7 +1,6 @@
 using System.Collections;
 
 using Utilities = _3S.CoDeSys.Utilities;
-using NAsserts = _3S.CoDeSys.Utilities.Asserts;
 
 namespace ZalteVo.Collections
 {

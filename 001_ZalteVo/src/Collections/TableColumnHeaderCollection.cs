@@ -1,6 +1,5 @@
 using System;
 
-using NAsserts = _3S.CoDeSys.Utilities.Asserts;
 
 namespace ZalteVo.Collections
 {

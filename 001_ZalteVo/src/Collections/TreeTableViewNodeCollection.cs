@@ -8,7 +8,6 @@ using System.Security.Permissions;
 using System.Windows.Forms;
 
 using Utilities = _3S.CoDeSys.Utilities;
-using NAsserts = _3S.CoDeSys.Utilities.Asserts;
 
 namespace ZalteVo.Collections
 {

@@ -1,0 +1,26 @@
+// Stand-ins for the outside utilities library's collections: the list, dictionary and set that
+// its callers use as they use the framework's own.
+using System.Collections.Generic;
+
+namespace _3S.CoDeSys.Utilities
+{
+    public class LList<T> : List<T>
+    {
+        public LList() { }
+        public LList(int capacity) : base(capacity) { }
+        public LList(IEnumerable<T> items) : base(items) { }
+    }
+
+    public class LDictionary<TKey, TValue> : Dictionary<TKey, TValue>
+    {
+        public LDictionary() { }
+        public LDictionary(int capacity) : base(capacity) { }
+        public LDictionary(IEqualityComparer<TKey> comparer) : base(comparer) { }
+    }
+
+    public class LHashSet<T> : HashSet<T>
+    {
+        public LHashSet() { }
+        public LHashSet(IEnumerable<T> items) : base(items) { }
+    }
+}
