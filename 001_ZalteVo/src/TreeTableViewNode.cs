@@ -90,6 +90,14 @@ namespace ZalteVo
 				View.EndEdit(bCancel);
 		}
 		
+		/// <summary>
+		/// Brings the node's first visible column into view.
+		/// </summary>
+		public void EnsureVisible()
+		{
+			EnsureVisible(View != null ? View.GetModelColumnIndex(0) : 0);
+		}
+
 		public void EnsureVisible(int nModelColumnIndex)
 		{
 			ExpandParents();
@@ -155,6 +163,14 @@ namespace ZalteVo
 			}
 		}
 		
+		/// <summary>
+		/// Focuses the node in the first visible column.
+		/// </summary>
+		public void Focus()
+		{
+			Focus(View != null ? View.GetModelColumnIndex(0) : 0);
+		}
+
 		public void Focus(int nModelColumnIndex)
 		{
 			if (View != null)
