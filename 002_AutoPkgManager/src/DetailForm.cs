@@ -111,7 +111,7 @@ namespace AutoPkgManager
                 // shape of the tree.
                 foreach (var item in _package.FileInfo.PtFiles)
                 {
-                    string path = item.ParentPath + "\\" + item.FileName;
+                    string path = item.ParentPath + System.IO.Path.DirectorySeparatorChar + item.FileName;
                     // A null ParentPath always makes a root node. Its key then starts with "\",
                     // because concatenating null gives an empty string.
                     if (item.ParentPath != null && DetailDataList.ContainsKey(item.ParentPath))
