@@ -190,7 +190,7 @@ namespace AutoPkgManager
                         string fullPath = Application.ExecutablePath;
                         string strAppPath = Path.GetDirectoryName(fullPath);
                         string strPkgPath = _sourcePackPath;
-                        Program.SwitchToProcess(string.Format("{0}\\AutoPkgUpdater.exe ", strAppPath), new string[] { strProcessPath, strAppPath, strPkgPath });
+                        Program.SwitchToProcess(Path.Combine(strAppPath, "AutoPkgUpdater.exe"), new string[] { strProcessPath, strAppPath, strPkgPath });
                     }
                 }
                 // Page 0 is the details page and page 1 the install page; this order is fixed in

@@ -27,7 +27,7 @@ namespace AutoPkgUpdater
             try
             {
                 String sAppName = Application.ExecutablePath;
-                String AutoPkgManagerAppName = String.Format("{0}\\AutoPkgManager.exe", Path.GetDirectoryName(sAppName));
+                String AutoPkgManagerAppName = Path.Combine(Path.GetDirectoryName(sAppName), "AutoPkgManager.exe");
                 DateTime StartDateTime = DateTime.Now;
                 bool bFindProcess = true;
                 // Waits up to 30 s for the manager to exit, polling every 100 ms; if it is still
