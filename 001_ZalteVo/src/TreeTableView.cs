@@ -247,6 +247,8 @@ namespace ZalteVo
 
 			// Private members
 			private HeaderWrapperToPreventLastColumnResizable _specialHeaderWrapper;
+			// Mono's list view paints its rows in a child window of its own, which also gets their clicks.
+			private Control _itemControl;
 
 			/// <summary>
 			/// Initializes a new instance.
@@ -577,6 +579,15 @@ namespace ZalteVo
 				}
 
 				if (found) {
+					if (_itemControl != null && m.HWnd == _itemControl.Handle && (m.Msg == (int)Win32Messages.WM_LBUTTONDOWN || m.Msg == (int)Win32Messages.WM_LBUTTONDBLCLK || m.Msg == (int)Win32Messages.WM_RBUTTONDOWN)) {
+						// The clicks on Mono's rows take the same hooks as the list view's own in WndProc.
+						if (this._treeTableView.ForceFocusOnClick && !Focused) {
+							Focus();
+						}
+						Point point = this.PointToClient(Control.MousePosition);
+						return m.Msg == (int)Win32Messages.WM_LBUTTONDOWN ? this._treeTableView.HookLButtonDown(point)
+							: m.Msg == (int)Win32Messages.WM_LBUTTONDBLCLK ? this._treeTableView.HookLButtonDblClk(point) : this._treeTableView.HookRButtonDown(point);
+					}
 					if (m.Msg == (int)Win32Messages.WM_KEYDOWN) {
 						Keys keyCode = (Keys)(int)m.WParam.ToInt64();
 						ushort ctrl = User32.GetKeyState((int)Keys.ControlKey);
@@ -769,6 +780,13 @@ namespace ZalteVo
 				// the custom behaviour.
 				if (this._hwndHeaderControl != IntPtr.Zero && !this._treeTableView.LastColumnResizable) {
 					this._specialHeaderWrapper = new HeaderWrapperToPreventLastColumnResizable(this._hwndHeaderControl, this);
+				}
+
+				// Under Mono the rows are painted by the list view's item control: the tree table view paints over them.
+				FieldInfo itemControl = typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance);
+				if (itemControl != null && this._itemControl == null) {
+					this._itemControl = (Control)itemControl.GetValue(this);
+					this._itemControl.Paint += (sender, pe) => OnPaint(pe);
 				}
 			}
 

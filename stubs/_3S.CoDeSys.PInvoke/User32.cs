@@ -50,9 +50,22 @@ namespace _3S.CoDeSys.PInvoke
             ListView listView = Control.FromHandle(hWnd) as ListView;
             if (listView != null && msg == (uint)Win32Messages.LVM_SUBITEMHITTEST)
             {
-                ListViewHitTestInfo info = listView.HitTest(lParam.pt.x, lParam.pt.y);
-                lParam.iItem = info.Item != null ? info.Item.Index : -1;
-                lParam.iSubItem = info.Item != null && info.SubItem != null ? info.Item.SubItems.IndexOf(info.SubItem) : -1;
+                // As Windows does, the sub-item is the column under the point, whatever sub-items the row holds.
+                ListViewItem item = listView.HitTest(lParam.pt.x, lParam.pt.y).Item;
+                lParam.iItem = lParam.iSubItem = -1;
+                int nLeft = item != null ? item.Bounds.Left : 0;
+                ColumnHeader[] columns = new ColumnHeader[listView.Columns.Count];
+                ((System.Collections.ICollection)listView.Columns).CopyTo(columns, 0);
+                Array.Sort(columns, (a, b) => a.DisplayIndex.CompareTo(b.DisplayIndex));
+                foreach (ColumnHeader column in columns)
+                {
+                    if (item != null && lParam.pt.x >= nLeft && lParam.pt.x < nLeft + column.Width)
+                    {
+                        lParam.iItem = item.Index;
+                        lParam.iSubItem = column.Index;
+                    }
+                    nLeft += column.Width;
+                }
                 return lParam.iItem;
             }
             IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(LVHITTESTINFO)));
