@@ -81,7 +81,7 @@ namespace ZalteVoExample
 
         private static Control CreateTreeTable()
         {
-            TreeTableView view = new TreeTableView { Name = "treeTableView", GridLines = true };
+            TreeTableView view = new TreeTableView { GridLines = true, OpenEditOnDblClk = true, ImmediateEdit = true };
             DefaultTreeTableModel model = new DefaultTreeTableModel();
             model.AddColumn("Name", HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, TextBoxTreeTableViewEditor.TextBox, false);
             model.AddColumn("Value", HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, TextBoxTreeTableViewEditor.TextBox, true);
