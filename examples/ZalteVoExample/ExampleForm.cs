@@ -139,12 +139,21 @@ namespace ZalteVoExample
             return panel;
         }
 
-        private static Control CreateColours()
+        private readonly Label _colorName = new Label { AutoSize = true };
+
+        // The picker holds its handlers weakly: the form, which lives as long as the window, handles the event.
+        private void OnSelectedColorChanged(object sender, EventArgs e)
+        {
+            _colorName.Text = ((ColorPicker)sender).Color.Name;
+        }
+
+        private Control CreateColours()
         {
             FlowLayoutPanel panel = new FlowLayoutPanel();
             ColorPicker picker = new ColorPicker { Color = Color.SteelBlue, Width = 200 };
-            Label label = new Label { AutoSize = true, Text = picker.Color.Name };
-            picker.SelectedColorChanged += (sender, e) => label.Text = picker.Color.Name;
+            Label label = _colorName;
+            label.Text = picker.Color.Name;
+            picker.SelectedColorChanged += OnSelectedColorChanged;
             ColorAlphaControl alpha = new ColorAlphaControl();
             alpha.Initialize(new Rectangle(0, 0, 250, 24), 128, Color.SteelBlue);
             panel.Controls.AddRange(new Control[] { picker, label, alpha });
