@@ -849,7 +849,7 @@ namespace ZalteVo
             if (_ehAdditionalPaint != null)
             {
                 Object[] eos = { this, e };
-                _ehAdditionalPaint(eos);
+                _ehAdditionalPaint.Invoke(eos);
             }
         }
 
@@ -858,7 +858,7 @@ namespace ZalteVo
             if (_ehAdditionalPaintBelow != null)
             {
                 Object[] eos = { this, e };
-                _ehAdditionalPaintBelow(eos);
+                _ehAdditionalPaintBelow.Invoke(eos);
             }
         }
 
@@ -867,7 +867,7 @@ namespace ZalteVo
             if (_ehCellAdded != null)
             {
                 Object[] eos = { this, e };
-                _ehCellAdded(eos);
+                _ehCellAdded.Invoke(eos);
             }
         }
 
@@ -876,7 +876,7 @@ namespace ZalteVo
             if (_ehCellChanged != null)
             {
                 Object[] eos = { this, e };
-                _ehCellChanged(eos);
+                _ehCellChanged.Invoke(eos);
             }
         }
 
@@ -885,7 +885,7 @@ namespace ZalteVo
             if (_ehCellRemoved != null)
             {
                 Object[] eos = { this, e };
-                _ehCellRemoved(eos);
+                _ehCellRemoved.Invoke(eos);
             }
         }
 
@@ -967,7 +967,7 @@ namespace ZalteVo
             if (_ehFocusChanged != null)
             {
                 Object[] eos = { this, e };
-                _ehFocusChanged(eos);
+                _ehFocusChanged.Invoke(eos);
             }
         }
 
@@ -1520,7 +1520,7 @@ namespace ZalteVo
             if (_ehPaintOverlay != null)
             {
                 Object[] eos = { this, e };
-                _ehPaintOverlay(eos);
+                _ehPaintOverlay.Invoke(eos);
             }
         }
 
@@ -1546,7 +1546,7 @@ namespace ZalteVo
                 if (this._ehSelectionChanged != null)
                 {
                     Object[] eos = { this, e };
-                    _ehSelectionChanged(eos);
+                    _ehSelectionChanged.Invoke(eos);
                 }
             }
         }
@@ -1582,7 +1582,7 @@ namespace ZalteVo
             if (_ehZoomFactorChanged != null)
             {
                 Object[] eos = { this, e };
-                _ehZoomFactorChanged(eos);
+                _ehZoomFactorChanged.Invoke(eos);
             }
         }
 
@@ -2327,7 +2327,7 @@ namespace ZalteVo
             // then the same canvas point is re-centred.
             set
             {
-                if (this._fZoomFactor <= 0f)
+                if (value <= 0f)
                 {
                     throw new ArgumentOutOfRangeException("Zoom factor must be positive.");
                 }

@@ -127,6 +127,8 @@ namespace ZalteVo
             }
             if(strNewText != null)
                 Text = strNewText;
+            // Under Mono the host does not repaint the area of the removed TextBox afterwards.
+            Invalidate();
             return true;
         }
 
