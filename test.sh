@@ -9,4 +9,6 @@ if [ -z "$DISPLAY" ]; then
   export DISPLAY=:97
   sleep 2
 fi
-MONO_IOMAP=all mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Tests.dll -parallel none
+# The runner runs from the tests' folder, which holds the programs' files, as the programs run from theirs.
+cp -n "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/* tests/bin/
+MONO_IOMAP=all mono tests/bin/xunit.console.exe tests/bin/Tests.dll -parallel none

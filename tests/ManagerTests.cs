@@ -278,6 +278,45 @@ namespace Tests
         }
 
         [Fact]
+        public void HelpHandsTheLanguagesFileToTheOpener()
+        {
+            string host = NewHost(), opener = Path.Combine(host, "bin");
+            Directory.CreateDirectory(opener);
+            File.WriteAllText(Path.Combine(opener, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + Path.Combine(host, "opened.txt") + "\"\n");
+            Process.Start("chmod", "+x " + Path.Combine(opener, "xdg-open")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", opener + ":" + Environment.GetEnvironmentVariable("PATH"));
+            InHost(host, () => Call(new MainForm(new string[0]), "Help_Click", null, EventArgs.Empty));
+            for (int i = 0; i < 50 && !File.Exists(Path.Combine(host, "opened.txt")); i++) Thread.Sleep(100);
+            Assert.Equal(Path.Combine(Application.StartupPath, "AutoPackageNote_en.pdf"), File.ReadAllText(Path.Combine(host, "opened.txt")).Trim());
+        }
+
+        [Fact]
+        public void CancelAfterTheBackupRestoresReplacedFilesAndRemovesNewOnes()
+        {
+            string host = NewHost();
+            Install(host, P1(host), "4.11.0.1");
+            File.Copy(P2(host), Path.Combine(host, "p2.autopkg"));
+            InHost(host, CancelInstall);
+            Assert.Equal("v1", File.ReadAllText(Path.Combine(host, "Profiles", "Settings.txt")));
+            Assert.False(File.Exists(Path.Combine(host, "Profiles", "AutoShop(V4.11.0.2).profile")));
+            Assert.DoesNotContain("4.11.0.2", File.ReadAllText(Path.Combine(host, "BackUp", "PackageCache.xml")));
+        }
+
+        static void CancelInstall()
+        {
+            var form = new MainForm(new string[0]);
+            string pkg = Path.Combine(Host, "p2.autopkg");
+            Call(form, "CopyPackFile", pkg);
+            var install = new InstallForm(pkg, null, true, false);
+            var page = (PackageInstallForm)Field<List<Form>>(install, "_PageList")[1];
+            InstallPackageData data = Field<InstallPackageData>(page, "_InstallData");
+            // The user confirms Cancel once the first file has been installed.
+            data.OnUpdateProcess += (s, e) => { if (Field<bool>(data, "_bFinishBackup")) page.StopInstall(); };
+            data.StartInstall();
+            form.Dispose();
+        }
+
+        [Fact]
         public void VersionRulesAndPackageTypes()
         {
             Assert.Equal(1, Common.CompareLibVersion("1.10.0", "1.9.5"));

@@ -286,6 +286,12 @@ namespace AutoPkgManager
             {
                 sFileName = Application.StartupPath + "\\AutoPackageNote_zt.pdf";
             }
+            // Mono's shell-execute starts only programs: there the desktop's opener opens the document.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                Process.Start("xdg-open", "\"" + sFileName.Replace('\\', '/') + "\"");
+                return;
+            }
             Process.Start(sFileName);
         }
         #endregion
