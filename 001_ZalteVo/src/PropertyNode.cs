@@ -14,7 +14,7 @@ namespace ZalteVo
     /// </summary> 
     #endregion
 
-    public class PropertyNode : IPropertyNode6
+    public class PropertyNode : IPropertyNode6, ITreeTableNode
     {
         #region Fields
 

@@ -1,0 +1,47 @@
+// The example's table grid tab: string, numeric, choice and toggle cells, each editable.
+using System.Windows.Forms;
+using ZalteVo;
+
+namespace ZalteVoExample
+{
+    internal static class TableGridTab
+    {
+        private static readonly string[] s_modes = { "Off", "Manual", "Automatic" };
+
+        public static TabPage Create()
+        {
+            TabPage page = new TabPage("Table grid");
+            TableView table = new TableView { Name = "tableView", Dock = DockStyle.Fill, GridLines = true };
+            table.Columns.Add(new TableColumnHeader { Text = "Drive", Width = 140 });
+            table.Columns.Add(new TableColumnHeader { Text = "Speed", Width = 90, TextAlign = HorizontalAlignment.Right,
+                Renderer = new NumericTableCellRenderer("0", HorizontalAlignment.Right), Editor = new NumericTableCellEditor(0, 3000, 10, 0, false) });
+            table.Columns.Add(new TableColumnHeader { Text = "Mode", Width = 110,
+                Renderer = new FixedChoiceTableCellRenderer(s_modes, HorizontalAlignment.Left), Editor = new FixedChoiceTableCellEditor(s_modes) });
+            table.Columns.Add(new TableColumnHeader { Text = "Enabled", Width = 70, Renderer = new ToggleTableCellRenderer(HorizontalAlignment.Center) });
+            AddRow(table, "Conveyor", 1450m, 2, true);
+            AddRow(table, "Pump", 900m, 1, false);
+            AddRow(table, "Fan", 2200m, 0, true);
+            // A toggle cell flips when its edit begins (F2, space or a click on the focused cell).
+            table.BeforeCellEdit += OnBeforeCellEdit;
+            page.Controls.Add(table);
+            return page;
+        }
+
+        private static void AddRow(TableView table, params object[] values)
+        {
+            int nRow = table.Cells.AddRow();
+            for (int i = 0; i < values.Length; i++)
+                table.Cells[nRow, i] = new TableCell { Value = values[i] };
+        }
+
+        private static void OnBeforeCellEdit(object sender, CellEditEventArgs e)
+        {
+            if (e.Cell.Value is bool)
+            {
+                e.Cell.Value = !(bool)e.Cell.Value;
+                e.Cell.Invalidate();
+                e.CancelEdit = true;
+            }
+        }
+    }
+}
