@@ -25,7 +25,7 @@ namespace ZalteVo
 		/// </summary>
 		protected virtual Pen GetFocusPen(TableView tableView, int nRow, int nColumn)
 		{
-			return tableView.IsFocused(nRow, nColumn) ? SystemPens.Highlight : null;
+			return tableView.IsFocused(nRow, nColumn) ? SystemPens.WindowText : null;
 		}
 	}
 }

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
+using System.Reflection;
 using _3S.CoDeSys.PInvoke;
 
 namespace ZalteVo
@@ -26,6 +27,7 @@ namespace ZalteVo
 		/// </summary>
 		private int _nPendingColumn = -1;
 		private int _nPendingRow = -1;
+		private Control _itemControl;
 
 		public ListViewEx()
 		{
@@ -47,9 +49,22 @@ namespace ZalteVo
 			base.Dispose(disposing);
 		}
 
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			// Under Mono the rows are painted by the list view's item control: the cells are painted over them.
+			FieldInfo itemControl = typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance);
+			if (itemControl != null && _itemControl == null)
+			{
+				_itemControl = (Control)itemControl.GetValue(this);
+				_itemControl.Paint += (sender, pe) => OnPaint(pe);
+			}
+		}
+
 		private void DrawCell(PaintEventArgs e, int nRow, int nColumn)
 		{
-			ITableCellRenderer renderer = _tableView.Columns[nColumn].EffectiveRenderer;
+			TableCell cell = _tableView.Cells[nRow, nColumn];
+			ITableCellRenderer renderer = cell != null ? cell.EffectiveRenderer : _tableView.Columns[nColumn].EffectiveRenderer;
 			if (renderer != null)
 			{
 				renderer.Draw(e.Graphics, _tableView, nRow, nColumn);

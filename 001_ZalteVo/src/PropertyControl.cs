@@ -447,6 +447,10 @@ namespace ZalteVo
 
 		private bool IsVerticalScrollbarVisible()
 		{
+			// Without a window there is no scrollbar; asking for the Handle would create the window
+			// before the control is loaded, and Mono paints such a window while it is still hidden.
+			if (!_treeTableView.Controls[0].IsHandleCreated)
+				return false;
 			// search for placement of vertical scrollbar (see http://www.syncfusion.com/FAQ/WindowsForms/FAQ_c4a4.aspx#q896q)
 			Point screenpos = new Point(_treeTableView.Width - 3, 3);
 			screenpos = this._treeTableView.PointToScreen(screenpos);

@@ -666,10 +666,10 @@ namespace ZalteVo
 
 		public bool PreFilterMessage(ref Message m)
 		{
-			// The test is for WM_KEYDOWN aimed at this control's own window handle, and only while
-			// an edit is open. Returning true consumes the key.
+			// The test is for WM_KEYDOWN aimed at this control or a window inside it, such as the
+			// edit control, and only while an edit is open. Returning true consumes the key.
 			if (m.Msg == 0x100 && // Keydown message
-				!IsDisposed && m.HWnd == Handle &&
+				!IsDisposed && (m.HWnd == Handle || Contains(Control.FromHandle(m.HWnd))) &&
 				_editControl != null)
 			{
 				// The key code is taken from WParam and modifier bits are masked off, so

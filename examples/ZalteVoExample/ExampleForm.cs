@@ -68,6 +68,8 @@ namespace ZalteVoExample
             tabs.TabPages.Add(Page("Colours", CreateColours()));
             tabs.TabPages.Add(Page("Containers", CreateContainers()));
             tabs.TabPages.Add(Page("Small controls", CreateSmallControls()));
+            tabs.TabPages.Add(PropertyGridTab.Create());
+            tabs.TabPages.Add(TableGridTab.Create());
             Controls.Add(tabs);
         }
 

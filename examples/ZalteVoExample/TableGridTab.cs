@@ -23,7 +23,9 @@ namespace ZalteVoExample
             AddRow(table, "Fan", 2200m, 0, true);
             // A toggle cell flips when its edit begins (F2, space or a click on the focused cell).
             table.BeforeCellEdit += OnBeforeCellEdit;
+            table.CellValueChanged += OnCellValueChanged;
             page.Controls.Add(table);
+            page.Controls.Add(new Label { Name = "tableState", Dock = DockStyle.Bottom, Height = 24, Text = "Edit a cell: F2, space or a click on the focused cell; Return accepts, Escape cancels." });
             return page;
         }
 
@@ -42,6 +44,15 @@ namespace ZalteVoExample
                 e.Cell.Invalidate();
                 e.CancelEdit = true;
             }
+        }
+
+        /// <summary>Shows the row of the changed cell (the toggle's images are blank placeholders).</summary>
+        private static void OnCellValueChanged(object sender, CellValueChangedEventArgs e)
+        {
+            TableView table = (TableView)sender;
+            int nRow = e.Cell.Row;
+            table.Parent.Controls["tableState"].Text = string.Format("{0}: {1} rpm, {2}, {3}", table.Cells[nRow, 0].Value, table.Cells[nRow, 1].Value,
+                s_modes[(int)table.Cells[nRow, 2].Value], (bool)table.Cells[nRow, 3].Value ? "enabled" : "disabled");
         }
     }
 }
