@@ -1,4 +1,5 @@
 using System.Drawing;
+using TextRenderer = ZalteVo.SynEd.TextRenderer;
 
 namespace ZalteVo
 {

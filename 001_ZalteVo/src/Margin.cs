@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using _3S.CoDeSys.PInvoke;
+using TextRenderer = ZalteVo.SynEd.TextRenderer;
 
 namespace ZalteVo
 {
@@ -97,6 +98,7 @@ namespace ZalteVo
 		private Pen _focusBorderPen;
 		private Pen _noFocusBorderPen;
 		private IntPtr _fontHandle;
+		private Font _font;
 		private const int FOLD_MARKER_SIZE = 12;
 		/// <summary>
 		/// Fold markers are painted starting with this x position.
@@ -564,9 +566,9 @@ namespace ZalteVo
 				Gdi32.DeleteObject(_fontHandle);
 				_fontHandle = IntPtr.Zero;
 			}
-			Font font = new Font(_owner.Properties.MarginFont, _owner.Properties.ZoomedMarginFontSize, _owner.Properties.MarginFontStyle);
-			// The temporary Font is used only to produce the HFONT kept in _fontHandle.
-			_fontHandle = font.ToHfont();
+			// The Font is kept with the HFONT in _fontHandle: under Mono the handle is the Font's own.
+			_font = new Font(_owner.Properties.MarginFont, _owner.Properties.ZoomedMarginFontSize, _owner.Properties.MarginFontStyle);
+			_fontHandle = _font.ToHfont();
 		}
 
 		private void InitializeComponent()

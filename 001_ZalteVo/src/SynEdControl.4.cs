@@ -569,7 +569,7 @@ namespace ZalteVo
         private void FireCaretEvent()
         {
             if (_ehCaretUpdate != null)
-                _ehCaretUpdate(this, EventArgs.Empty);
+                _ehCaretUpdate.Invoke(this, EventArgs.Empty);
         }
 
         private void FireScrollEvent(bool bVertical)
@@ -577,12 +577,12 @@ namespace ZalteVo
             if (bVertical)
             {
                 if (_ehScrollVertically != null)
-                    _ehScrollVertically(this, EventArgs.Empty);
+                    _ehScrollVertically.Invoke(this, EventArgs.Empty);
             }
             else
             {
                 if (_ehScrollHorizontally != null)
-                    _ehScrollHorizontally(this, EventArgs.Empty);
+                    _ehScrollHorizontally.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -836,7 +836,7 @@ namespace ZalteVo
             if (_ehFoldLevelChanged != null)
             {
                 FoldLevelChangedEventArgs e = new FoldLevelChangedEventArgs(nStart, nEnd);
-                _ehFoldLevelChanged(this, e);
+                _ehFoldLevelChanged.Invoke(this, e);
             }
         }
 
@@ -915,7 +915,7 @@ namespace ZalteVo
                 ContentChangedEventArgs e = new ContentChangedEventArgs(
                     nStartLine, nLineCount, nStart, nLength);
 
-                _ehContentInserted(this, e);
+                _ehContentInserted.Invoke(this, e);
             }
 
             // The commit notification comes last, after ContentInserted has fired.
@@ -1030,7 +1030,7 @@ namespace ZalteVo
                 ContentChangedEventArgs e = new ContentChangedEventArgs(
                     nStartLine, nLineCount, nStart, nLength);
 
-                _ehContentRemoved(this, e);
+                _ehContentRemoved.Invoke(this, e);
             }
 
             // Removal always commits as a single line.
@@ -1049,7 +1049,7 @@ namespace ZalteVo
              if (_ehContentModifying != null)
             {
                 CancelEventArgs e = new CancelEventArgs();
-                _ehContentModifying(this, e);
+                _ehContentModifying.Invoke(this, e);
 
                 return !e.Cancel;
             }
@@ -1061,7 +1061,7 @@ namespace ZalteVo
         {
             if (_ehDirtyChanged != null)
             {
-                _ehDirtyChanged(this, EventArgs.Empty);
+                _ehDirtyChanged.Invoke(this, EventArgs.Empty);
             }
         }
         
@@ -1088,12 +1088,12 @@ namespace ZalteVo
                     if (nLineCount > 1)
                     { // nDeletedLines > 0 because of calculations in NotifyContentInserted
                         ContentInsertedEventArgs eUpdate = new ContentInsertedEventArgs(nStartLine, nLineCount);
-                        _ehLineChangeCommitted(this, eUpdate);
+                        _ehLineChangeCommitted.Invoke(this, eUpdate);
                     }
                     else
                     {
                         LineChangeCommittedEventArgs eUpdate = new LineChangeCommittedEventArgs(nStartLine);
-                        _ehLineChangeCommitted(this, eUpdate);
+                        _ehLineChangeCommitted.Invoke(this, eUpdate);
                     }
                 }
 
@@ -1157,7 +1157,7 @@ namespace ZalteVo
                 {
                     LineChangeCommittedEventArgs eUpdate =
                         new LineChangeCommittedEventArgs(nStartLine);
-                    _ehLineChangeCommitted(this, eUpdate);
+                    _ehLineChangeCommitted.Invoke(this, eUpdate);
                 }
 
                 // Validate all lines, because we dont know what really is changed.

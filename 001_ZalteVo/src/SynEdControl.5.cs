@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Reflection.Emit;
 using _3S.CoDeSys.Utilities;
 using _3S.CoDeSys.PInvoke;
+using TextRenderer = ZalteVo.SynEd.TextRenderer;
 
 namespace ZalteVo
 {
@@ -1216,7 +1217,7 @@ namespace ZalteVo
             if (_ehMarkInserted != null)
             {
                 MarkChangedEventArgs mce = new MarkChangedEventArgs(nOffset, nLength);
-                _ehMarkInserted(this, mce);
+                _ehMarkInserted.Invoke(this, mce);
             }
         }
 
@@ -1234,7 +1235,7 @@ namespace ZalteVo
             if (_ehMarkRemoved != null)
             {
                 MarkChangedEventArgs mce = new MarkChangedEventArgs(nOffset, nLength);
-                _ehMarkRemoved(this, mce);
+                _ehMarkRemoved.Invoke(this, mce);
             }
         }
 
@@ -1384,7 +1385,7 @@ namespace ZalteVo
         {
             if (_ehMarginContextMenu != null)
             {
-                _ehMarginContextMenu(this, e);
+                _ehMarginContextMenu.Invoke(this, e);
             }
         }
 
@@ -1392,7 +1393,7 @@ namespace ZalteVo
         {
             if (_ehTextAreaContextMenu != null)
             {
-                _ehTextAreaContextMenu(this, e);
+                _ehTextAreaContextMenu.Invoke(this, e);
             }
         }
 

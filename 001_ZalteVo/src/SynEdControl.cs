@@ -812,22 +812,22 @@ namespace ZalteVo
 			return nOffset;
 		}
 
-		public object OffsetToXY(int nOffset)
+		public Point OffsetToXY(int nOffset)
 		{
 			int nLine = _buffer.FindLineByOffset(nOffset);
 			nOffset -= _buffer.GetLineStartOffset(nLine);
 			return OffsetToXY(nLine, nOffset);
 		}        
 
-		public object OffsetToXY(int nLine, int nOffset)
+		public Point OffsetToXY(int nLine, int nOffset)
 		{
 			int nScreenLine = _chunkCache.FindScreenLineByOffset(nLine, nOffset);
-			// The line lies outside the view, so it has no screen position; callers must handle
-			// null.
+			// The line lies outside the view, so it has no screen position; the point returned lies
+			// one line above the view, where nothing painted there shows.
 			if (nScreenLine == -1)
 			{
 				Debug.Assert(nLine < _nFirstPhysicalLine || nLine >= _nLastPhysicalLine);
-				return null;
+				return new Point(0, -_textArea.LineHeight);
 			}
 			Point pt = new Point
 			{

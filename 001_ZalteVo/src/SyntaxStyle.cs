@@ -10,6 +10,7 @@ namespace ZalteVo {
 		private bool _bDisposed;
 		private FontStyle _fontStyle;
 		private IntPtr _fontHandle = IntPtr.Zero;
+		private Font _font;
 		private Color _foregroundColor;
 		private Properties _properties;
 
@@ -66,7 +67,9 @@ namespace ZalteVo {
 				if(_fontHandle == IntPtr.Zero) {
 					// The handle stays cached until InvalidateFontHandle or Dispose, so font or
 					// zoom changes need an invalidate to take effect.
-					_fontHandle = new Font(_properties.Font, _properties.ZoomedFontSize, _fontStyle).ToHfont();
+					// The Font is kept with its handle: under Mono the handle is the Font's own.
+					_font = new Font(_properties.Font, _properties.ZoomedFontSize, _fontStyle);
+					_fontHandle = _font.ToHfont();
 				}
 				return _fontHandle;
 			}

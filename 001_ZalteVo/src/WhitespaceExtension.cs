@@ -83,7 +83,7 @@ namespace ZalteVo
       {
         string stCurLine = _control.Buffer.GetLineText( nPhysicalLine );
         // The whole physical line is scanned regardless of nStart and nEnd. Characters that are
-        // not visible get skipped because OffsetToXY does not return a Point for them.
+        // not visible are painted above the view, where OffsetToXY places them, so they do not show.
         for( int nCharIndex = 0; nCharIndex < stCurLine.Length; nCharIndex++ )
         {
           switch ( stCurLine[ nCharIndex ] )
