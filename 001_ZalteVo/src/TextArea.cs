@@ -17,7 +17,6 @@ namespace ZalteVo
 		// As in the margin: no repaint after the native window is gone.
 		private bool _bHandleDestroyed;
 		private ExtensionManager _extensionMgr = new ExtensionManager();
-		private LineBackground _lineBackground;
 		private ToolTip _toolTip = new ToolTip();
 		private int _nLineHeight;
 		private float _fLineHeightFontSize;
@@ -41,8 +40,7 @@ namespace ZalteVo
 			{
 				_owner = value;
 				// The extensions read the owner's properties as they are made.
-				_lineBackground = new LineBackground(this);
-				_extensionMgr.AddExtension((int)TextAreaLayer.LineBackground, _lineBackground);
+				_extensionMgr.AddExtension((int)TextAreaLayer.LineBackground, new LineBackground(this));
 				_extensionMgr.AddExtension((int)TextAreaLayer.BelowSelection, new Mark(this));
 				_extensionMgr.AddExtension((int)TextAreaLayer.Selection, new PaintSelection(this));
 				_extensionMgr.AddExtension((int)TextAreaLayer.WrapGuide, new WrapGuide(this));
@@ -82,7 +80,7 @@ namespace ZalteVo
 
 		public void Repaint()
 		{
-			Invalidate();
+			Repaint(0, 0, Width, Height);
 		}
 
 		public void Repaint(int x, int y, int nWidth, int nHeight)
@@ -275,7 +273,8 @@ namespace ZalteVo
 			}
 
 			// The widths of the lines just painted give the range of the horizontal scroll bar.
-			_owner.UpdateMaxHorizontalScrollWidth();
+			// Showing or hiding it resizes this area, which must not happen within its paint.
+			BeginInvoke(new MethodInvoker(_owner.UpdateMaxHorizontalScrollWidth));
 		}
 
 		private void PaintLine(Graphics g, int nLine, int y)
@@ -296,9 +295,10 @@ namespace ZalteVo
 			Buffer buffer = _owner.Buffer;
 			int nStart = buffer.GetLineStartOffset(nPhysicalLine) + lineInfo.Offset;
 			_extensionMgr.PaintValidLine(g, nLine, nPhysicalLine, nStart, nStart + lineInfo.Length, y);
-			lineInfo.Width = Chunk.PaintChunkList(buffer.GetLineText(nPhysicalLine), lineInfo.Chunks, g, _owner.HorizontalOffset, y, LineHeight, _lineBackground.BackgroundColor);
-
+			// Chunks in the plain background leave what the extensions painted below them.
 			Properties properties = _owner.Properties;
+			lineInfo.Width = Chunk.PaintChunkList(buffer.GetLineText(nPhysicalLine), lineInfo.Chunks, g, _owner.HorizontalOffset, y, LineHeight, properties.SyntaxStyles[(int)Token.NULL].BackgroundColor);
+
 			if (properties.EolMarkers && lineInfo.LastSubregion)
 			{
 				TextRenderer.Draw(g, _owner.HorizontalOffset + lineInfo.Width, y, Alignment.Left, properties.SyntaxStyles[(int)Token.NULL].FontHandle, properties.EolMarkerColor, "\u00b6");

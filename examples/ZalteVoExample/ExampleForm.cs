@@ -68,6 +68,7 @@ namespace ZalteVoExample
             tabs.TabPages.Add(Page("Colours", CreateColours()));
             tabs.TabPages.Add(Page("Containers", CreateContainers()));
             tabs.TabPages.Add(Page("Small controls", CreateSmallControls()));
+            tabs.TabPages.Add(EditorTab.Create());
             Controls.Add(tabs);
         }
 
