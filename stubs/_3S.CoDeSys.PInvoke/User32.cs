@@ -131,6 +131,22 @@ namespace _3S.CoDeSys.PInvoke
             return false;
         }
 
+        /// <summary>
+        /// Under Mono only the owner (GWL_HWNDPARENT) can be set: the window is given the top-level
+        /// window of the control as its owner.
+        /// </summary>
+        public static IntPtr SetWindowLong(IntPtr hWnd, int nIndex, IntPtr dwNewLong)
+        {
+            if (!Toolkit.IsMono)
+                return NativeSetWindowLong(hWnd, nIndex, dwNewLong);
+            Control owner = Control.FromHandle(dwNewLong);
+            if (nIndex == GWL_HWNDPARENT && owner != null)
+                Toolkit.Call("SetOwner", hWnd, (owner.TopLevelControl ?? owner).Handle);
+            return IntPtr.Zero;
+        }
+
+        private const int GWL_HWNDPARENT = -8;
+
         public static IntPtr SetWindowsHookEx(HookType hookType, HookProc lpfn, IntPtr hMod, uint dwThreadId)
         {
             if (!Toolkit.IsMono)
@@ -224,6 +240,9 @@ namespace _3S.CoDeSys.PInvoke
 
         [DllImport("user32.dll", EntryPoint = "DragDetect")]
         private static extern bool NativeDragDetect(IntPtr hWnd, POINT pt);
+
+        [DllImport("user32.dll", EntryPoint = "SetWindowLong")]
+        private static extern IntPtr NativeSetWindowLong(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
 
         [DllImport("user32.dll", EntryPoint = "SetWindowsHookEx")]
         private static extern IntPtr NativeSetWindowsHookEx(int idHook, HookProc lpfn, IntPtr hMod, uint dwThreadId);
