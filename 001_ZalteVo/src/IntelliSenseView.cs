@@ -94,7 +94,7 @@ namespace ZalteVo
 			
 			// Reparenting the popup to the editor's window makes it an owned top-level window, so
 			// it stays above the editor and follows it when the editor is minimized or closed.
-			SetWindowLong(Handle, GWL_HWNDPARENT, control.Handle);
+			User32.SetWindowLong(Handle, GWL_HWNDPARENT, control.Handle);
 			_control = control;
 			_control.Move += new EventHandler(OnControlMove);
 			_control.MouseWheel += new MouseEventHandler(OnControlMouseWheel);

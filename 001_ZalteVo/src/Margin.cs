@@ -131,7 +131,8 @@ namespace ZalteVo
 
 		public void Repaint(int x, int y, int nWidth, int nHeight)
 		{
-			Invalidate(new Rectangle(x, y, nWidth, nHeight));
+			// Clipped to the margin as on Windows; Mono would pass a rectangle above it to OnPaint.
+			Invalidate(Rectangle.Intersect(new Rectangle(x, y, nWidth, nHeight), ClientRectangle));
 		}
 
 		public void AddExtension(TextAreaExtension extension)

@@ -624,15 +624,15 @@ namespace ZalteVo
 		}
 
 		/// <summary>
-		/// The zoom button sits in the lower right corner, as high as the horizontal scroll bar.
+		/// The zoom button sits in the lower right corner of the text area, inside the scroll bars.
 		/// </summary>
 		private Rectangle ZoomButtonBounds
 		{
 			get
 			{
-				int nSize = SystemInformation.HorizontalScrollBarHeight;
-				int nRight = Width - (_vertScrollBar.Visible ? _vertScrollBar.Width : 0);
-				return new Rectangle(nRight - nSize, Height - nSize, nSize, nSize);
+				Rectangle rect = new Rectangle(Width - 20, Height - 20, 20, 20);
+				rect.Offset(_vertScrollBar.Visible ? -_vertScrollBar.Width : 0, _horzScrollBar.Visible ? -_horzScrollBar.Height : 0);
+				return rect;
 			}
 		}
 

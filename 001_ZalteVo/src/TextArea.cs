@@ -83,9 +83,13 @@ namespace ZalteVo
 			Repaint(0, 0, Width, Height);
 		}
 
+		/// <summary>
+		/// The rectangle is clipped to the area, as Windows does (a range from screen line -1, a
+		/// line out of view, starts above it); Mono would hand it to the paint unclipped.
+		/// </summary>
 		public void Repaint(int x, int y, int nWidth, int nHeight)
 		{
-			Invalidate(new Rectangle(x, y, nWidth, nHeight));
+			Invalidate(Rectangle.Intersect(new Rectangle(x, y, nWidth, nHeight), ClientRectangle));
 		}
 
 		public void AddExtension(int nLayer, TextAreaExtension extension)

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Printing;
 using System.Windows.Forms;
 using ZalteVo;
 
@@ -48,17 +47,28 @@ namespace ZalteVoExample
                     if (token.Id != Token.END)
                         chunks.Add(new SynPrintChunk(stLine.Substring(token.Offset, token.Length), token.Id == Token.TAB ? Token.WHITESPACE : token.Id, nLine));
                 }
-                chunks.Add(new SynPrintChunk("\n", Token.WHITESPACE, nLine));
+                if (nLine < editor.Buffer.LineCount - 1)
+                    chunks.Add(new SynPrintChunk("\n", Token.WHITESPACE, nLine));
             }
+            // The pages are drawn into images: a PrintPreviewDialog needs an installed printer.
             SynPrint print = new SynPrint(chunks.ToArray(), editor.Properties, 0, editor.Buffer.LineCount - 1);
-            PrintDocument document = new PrintDocument();
-            document.PrintPage += (sender, e) =>
+            FlowLayoutPanel pages = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.TopDown };
+            for (bool bMorePages = true; bMorePages; )
             {
-                int nHeight;
-                e.HasMorePages = print.PrintPage(e.Graphics, e.MarginBounds, out nHeight);
-            };
-            using (PrintPreviewDialog dialog = new PrintPreviewDialog { Document = document, Width = 700, Height = 600 })
-                dialog.ShowDialog(editor);
+                Bitmap page = new Bitmap(595, 842);
+                using (Graphics g = Graphics.FromImage(page))
+                {
+                    int nHeight;
+                    g.Clear(Color.White);
+                    bMorePages = print.PrintPage(g, new Rectangle(50, 50, 495, 742), out nHeight);
+                }
+                pages.Controls.Add(new PictureBox { Image = page, Size = page.Size, BorderStyle = BorderStyle.FixedSingle });
+            }
+            using (Form preview = new Form { Text = "Print preview", Size = new Size(660, 600), AutoScroll = true })
+            {
+                preview.Controls.Add(pages);
+                preview.ShowDialog(editor);
+            }
         }
 
         /// <summary>
