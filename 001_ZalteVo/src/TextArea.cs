@@ -255,7 +255,7 @@ namespace ZalteVo
 
 			if (_owner.ContainsFocus && _owner.CaretBlinkOn && _owner.FindScreenLineByOffset(_owner.CaretPosition) != -1)
 			{
-				// A bar before the character, or a frame around it when overwriting.
+				// A bar before the character, or a bar under it when overwriting.
 				Point pt = _owner.OffsetToXY(_owner.CaretPosition);
 				using (Brush caretBrush = new SolidBrush(properties.CaretColor))
 				{
