@@ -71,6 +71,7 @@ namespace ZalteVoExample
             tabs.TabPages.Add(GfxEdTab.Create());
             tabs.TabPages.Add(PropertyGridTab.Create());
             tabs.TabPages.Add(TableGridTab.Create());
+            tabs.TabPages.Add(EditorTab.Create());
             Controls.Add(tabs);
         }
 
