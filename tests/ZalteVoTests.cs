@@ -109,6 +109,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ExpandAllPlacesEachRootsChildrenUnderIt()
+        {
+            var model = new Model();
+            model.AddRoot("Motor", 1, true).Add("Speed", 1450, false);
+            model.AddRoot("Pump", 2, false).Add("Pressure", 3, false);
+            Form form;
+            TreeTableView view = Show(model, out form);
+            using (form)
+            {
+                view.ExpandAll();
+                Assert.Equal(new[] { "Motor", "Speed", "Pump", "Pressure" }, Enumerable.Range(0, view.VisibleRowCount).Select(i => (string)view.GetNodeAtRow(i).CellValues[0]));
+            }
+        }
+
+        [Fact]
         public void ModelNotificationsInsertAndRemoveViewNodes()
         {
             var model = new Model();

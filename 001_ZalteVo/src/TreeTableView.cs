@@ -906,8 +906,12 @@ namespace ZalteVo
 				if (item == null) {
 					return -1;
 				}
-				else {
+				else if (item.Index >= 0 && item.Index < _listView.Items.Count && _listView.Items[item.Index] == item) {
 					return item.Index;
+				}
+				else {
+					// Mono renumbers Index only at layout, which BeginUpdate defers, so it can be stale.
+					return _listView.Items.IndexOf(item);
 				}
 			}
 
