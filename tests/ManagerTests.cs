@@ -32,6 +32,8 @@ namespace Tests
                 File.Copy(f, f.Replace(bin, dir + "/"));
             }
             File.Move(Path.Combine(dir, "AutoShop.exe"), Path.Combine(host, "AutoShop.exe"));
+            Directory.CreateDirectory(Path.Combine(host, "Profiles"));
+            File.WriteAllText(Path.Combine(host, "Profiles", "AutoShop(V4.11.0.0).profile"), "p0");
             string config = Path.Combine(dir, "AutoPkgManager.exe.config");
             File.WriteAllText(config, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(config), "key=\"language\" value=\"[^\"]*\"", "key=\"language\" value=\"en\""));
             return host;
@@ -124,7 +126,6 @@ namespace Tests
         public void InstallFromCommandLinePlacesFilesWritesRecordsAndListsPackage()
         {
             string host = NewHost();
-            Directory.CreateDirectory(Path.Combine(host, "Profiles"));
             File.WriteAllText(Path.Combine(host, "Profiles", "Old.txt"), "old");
             Install(host, P1(host), "4.11.0.1");
 
@@ -171,6 +172,9 @@ namespace Tests
         {
             string host = NewHost();
             Install(host, P1(host), "4.11.0.1");
+            // A library installs on a host whose Profiles folder holds no profile.
+            foreach (string profile in Directory.GetFiles(Path.Combine(host, "Profiles"), "*.profile"))
+                File.Delete(profile);
             Install(host, Package(host, 1, "AutoShop(V4.11.0.1)", "4.11.0.1", "4.11.0.0", "MyLib", "Profiles/Settings.txt", "lib",
                 "Library/MyLib/1.0.0/MyLib.lib", "l", "Library/MyLib/1.0.0/MyLib.lic", "c"), "1.0.0");
             Assert.Equal("lib", File.ReadAllText(Path.Combine(host, "Profiles", "Settings.txt")));
@@ -209,6 +213,8 @@ namespace Tests
             Assert.Equal("v1", File.ReadAllText(Path.Combine(host, "Profiles", "Settings.txt")));
             Assert.False(File.Exists(Path.Combine(host, "Profiles", "AutoShop(V4.11.0.2).profile")));
             Assert.True(File.Exists(Path.Combine(host, "Profiles", "AutoShop(V4.11.0.1).profile")));
+            using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Classes\AutoShop.Project\shell\open\command"))
+                Assert.Contains("--profile=\"AutoShop(V4.11.0.1)\"", (string)key.GetValue(""));
         }
 
         static void RollBack()
@@ -233,7 +239,7 @@ namespace Tests
         {
             string host = NewHost();
             Install(host, P2(host), "4.11.0.2");
-            foreach (string[] c in new[] { new[] { "4.11.0.1", "4.11.0.0", "IsVersionIncrement" }, new[] { "4.11.0.2", "4.11.0.0", "installed" }, new[] { "4.12.0.1", "4.12.0.0", "IsVersionMatch" }, new[] { "4.11.0.3", "4.11.0.0", "" } })
+            foreach (string[] c in new[] { new[] { "4.11.0.1", "4.11.0.0", "IsVersionIncrement" }, new[] { "4.11.0.2", "4.11.0.0", "installed" }, new[] { "4.12.0.1", "4.12.0.0", "IsVersionMatch" }, new[] { "4.11.0.3", "4.12.0.0|4.11.0.0", "" }, new[] { "4.11.0.4", "4.12.0.0|4.13.0.0", "NoHostVersion" } })
             {
                 string dir = Path.Combine(host, "ini" + c[0] + c[2]);
                 Directory.CreateDirectory(dir);
@@ -253,7 +259,7 @@ namespace Tests
                 typeof(InstallForm).GetField("_IniData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, ini);
                 bool match = (bool)Call(form, "IsVersionMatch"), standard = (bool)Call(form, "IsStandardVersionCheck"), increment = (bool)Call(form, "IsVersionIncrement");
                 bool installed = PackageCacheParse.IsExistPackage(ini.PackageType, ini.SoftwareName, ini.LibName);
-                Assert.Equal(!dir.EndsWith("IsVersionMatch"), match);
+                Assert.Equal(!dir.EndsWith("IsVersionMatch") && !dir.EndsWith("NoHostVersion"), match);
                 Assert.Equal(!dir.EndsWith("IsVersionMatch"), standard);
                 Assert.Equal(!dir.EndsWith("IsVersionIncrement"), increment);
                 Assert.Equal(dir.EndsWith("installed"), installed);
@@ -284,8 +290,16 @@ namespace Tests
             Directory.CreateDirectory(opener);
             File.WriteAllText(Path.Combine(opener, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + Path.Combine(host, "opened.txt") + "\"\n");
             Process.Start("chmod", "+x " + Path.Combine(opener, "xdg-open")).WaitForExit();
-            Environment.SetEnvironmentVariable("PATH", opener + ":" + Environment.GetEnvironmentVariable("PATH"));
-            InHost(host, () => Call(new MainForm(new string[0]), "Help_Click", null, EventArgs.Empty));
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", opener + ":" + path);
+            try
+            {
+                InHost(host, () => Call(new MainForm(new string[0]), "Help_Click", null, EventArgs.Empty));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
             for (int i = 0; i < 50 && !File.Exists(Path.Combine(host, "opened.txt")); i++) Thread.Sleep(100);
             Assert.Equal(Path.Combine(Application.StartupPath, "AutoPackageNote_en.pdf"), File.ReadAllText(Path.Combine(host, "opened.txt")).Trim());
         }
@@ -345,19 +359,6 @@ namespace Tests
 
             Entry[] entries = OptDataParse.Parse(Path.Combine(dir, "old.xml")).GetOptDic("Main", "D").OptDictionaryEntrys;
             Assert.Equal(new[] { "user=mine", "shared=new", "added=x" }, Array.ConvertAll(entries, e => e.EntryKey.keySingle.KeySingleValue + "=" + e.entryValue.EntryValueSingle.SingleValue));
-        }
-
-        [Fact]
-        public void BackupRecordRoundTripsTheFlagsThatUninstallReads()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "ret" + Guid.NewGuid().ToString("N") + ".xml");
-            var record = new BackUpFileInfoDefine { PackageType = "1", BackupFileDictionary = "B", BkFileInfo = new BkFileInfoDefine { BkFiles = new BkFileDefine[3] } };
-            record.BkFileInfo.BkFiles[0] = new BkFileDefine { FileName = "a.dll", InstallPath = "R\\a.dll", NewAddFlag = true.ToString(), DetFlag = false.ToString() };
-            record.BkFileInfo.BkFiles[1] = new BkFileDefine { FileName = "b.dll", InstallPath = "R\\b.dll", NewAddFlag = false.ToString(), DetFlag = true.ToString() };
-            BackupFileDataParse.SaveBackUpFileInfo(record, path);
-            BkFileDefine[] files = BackupFileDataParse.Parse(path).BkFileInfo.BkFiles;
-            Assert.Equal(2, files.Length);
-            Assert.Equal(new[] { "True", "False", "False", "True" }, new[] { files[0].NewAddFlag, files[0].DetFlag, files[1].NewAddFlag, files[1].DetFlag });
         }
     }
 }

@@ -285,19 +285,22 @@ namespace AutoPkgManager
                     MessageBox.Show("版本号长度不够！");
                 }
 
+                // An entry that does not match goes on to the next one.
+                bool bMatch = true;
                 for (int i = 0; i < 2; i++)
                 {
                     if (curVerBuf2[i] != bufMain[i])
                     {
-                        return false;
+                        bMatch = false;
                     }
                 }
-                // Only the first dependency entry is ever checked, because every path through the
-                // loop returns.
-                return true;
+                if (bMatch)
+                {
+                    return true;
+                }
             }
 
-            // Reached only when DependencyVer yields no entries.
+            // Reached when no entry matches.
             return false;
         }
 

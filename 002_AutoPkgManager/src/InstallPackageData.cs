@@ -1197,6 +1197,7 @@ namespace AutoPkgManager
                 {
                     _BkFileInfoDefine.BackupFileVersion = _IniData.LibVersion;
                 }
+                else _BkFileInfoDefine.OldProfileName = GetOldProfileName();
             }
 
             _BkFileInfoDefine.BkFileInfo.BkFiles[nIdex] = new BkFileDefine();

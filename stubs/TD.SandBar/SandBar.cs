@@ -126,11 +126,6 @@ namespace TD.SandBar
             get { return _items.Count; }
         }
 
-        public ToolbarItemBase this[int index]
-        {
-            get { return _items[index]; }
-        }
-
         public int Add(ToolbarItemBase item)
         {
             _items.Add(item);

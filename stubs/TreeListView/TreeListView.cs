@@ -9,7 +9,6 @@ namespace System.Windows.Forms
     public enum TreeListViewExpandMethod
     {
         EntireItemDbleClick,
-        ItemOnlyDbleClick,
         None
     }
 
@@ -133,17 +132,11 @@ namespace System.Windows.Forms
             return _items.GetEnumerator();
         }
 
-        public class TreeListViewItemCollectionComparer : IComparer
+        public class TreeListViewItemCollectionComparer
         {
             public int Column { get; set; }
 
             public SortOrder SortOrder { get; set; }
-
-            public int Compare(object x, object y)
-            {
-                int result = string.Compare(((ListViewItem)x).SubItems[Column].Text, ((ListViewItem)y).SubItems[Column].Text);
-                return SortOrder == SortOrder.Descending ? -result : result;
-            }
         }
     }
 

@@ -23,11 +23,6 @@ namespace _3S.CoDeSys.ControlsContrib.CommandBar
             _items = items;
         }
 
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
         public CommandBarCheckBox AddCheckBox(string text)
         {
             CommandBarCheckBox checkBox = new CommandBarCheckBox(text);

@@ -140,12 +140,20 @@ namespace _3S.CoDeSys.PInvoke
             if (!Toolkit.IsMono)
                 return NativeSetWindowLong(hWnd, nIndex, dwNewLong);
             Control owner = Control.FromHandle(dwNewLong);
+            IntPtr previous;
+            s_owners.TryGetValue(hWnd, out previous);
             if (nIndex == GWL_HWNDPARENT && owner != null)
+            {
                 Toolkit.Call("SetOwner", hWnd, (owner.TopLevelControl ?? owner).Handle);
-            return IntPtr.Zero;
+                s_owners[hWnd] = dwNewLong;
+            }
+            return previous;
         }
 
         private const int GWL_HWNDPARENT = -8;
+
+        /// <summary>The owner each window was given through SetWindowLong, which returns the one it replaces.</summary>
+        private static readonly Dictionary<IntPtr, IntPtr> s_owners = new Dictionary<IntPtr, IntPtr>();
 
         public static IntPtr SetWindowsHookEx(HookType hookType, HookProc lpfn, IntPtr hMod, uint dwThreadId)
         {

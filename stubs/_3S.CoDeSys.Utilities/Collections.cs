@@ -8,19 +8,16 @@ namespace _3S.CoDeSys.Utilities
     {
         public LList() { }
         public LList(int capacity) : base(capacity) { }
-        public LList(IEnumerable<T> items) : base(items) { }
     }
 
     public class LDictionary<TKey, TValue> : Dictionary<TKey, TValue>
     {
         public LDictionary() { }
         public LDictionary(int capacity) : base(capacity) { }
-        public LDictionary(IEqualityComparer<TKey> comparer) : base(comparer) { }
     }
 
     public class LHashSet<T> : HashSet<T>
     {
         public LHashSet() { }
-        public LHashSet(IEnumerable<T> items) : base(items) { }
     }
 }

@@ -8,11 +8,6 @@ namespace _3S.CoDeSys.Utilities
     {
         private readonly StringBuilder _sb = new StringBuilder();
 
-        public int Length
-        {
-            get { return _sb.Length; }
-        }
-
         public LStringBuilder Append(string value)
         {
             _sb.Append(value);
