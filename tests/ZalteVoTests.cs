@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -120,6 +121,34 @@ namespace Tests
             {
                 view.ExpandAll();
                 Assert.Equal(new[] { "Motor", "Speed", "Pump", "Pressure" }, Enumerable.Range(0, view.VisibleRowCount).Select(i => (string)view.GetNodeAtRow(i).CellValues[0]));
+            }
+        }
+
+        [Fact]
+        public void NavigationKeysMoveTheFocusOnceOntoTheHighlightedRow()
+        {
+            var model = new Model();
+            model.AddRoot("Motor", 1, true).Add("Speed", 1450, false);
+            model.AddRoot("Pump", 2, false);
+            Form form;
+            TreeTableView view = Show(model, out form);
+            using (form)
+            {
+                view.ExpandAll();
+                view.SetSelected(view.Nodes[0], true);
+                view.Nodes[0].Focus(1);
+                Control list = view.Controls[0];
+                foreach (Keys key in new[] { Keys.Down, Keys.End, Keys.Up })
+                {
+                    // As the message loop does: the key is preprocessed, then sent to the list's WndProc.
+                    Message keyDown = Message.Create(list.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+                    if (!list.PreProcessMessage(ref keyDown))
+                        _3S.CoDeSys.PInvoke.User32.SendMessage(list.Handle, 0x100, (uint)key, 0);
+                    int nColumn;
+                    Assert.Same(view.SelectedNodes.Single(), view.GetFocusedNode(out nColumn));
+                    Assert.Equal(1, nColumn);
+                }
+                Assert.Equal("Speed", view.FocusedNode.CellValues[0]);
             }
         }
 

@@ -3421,6 +3421,12 @@ namespace ZalteVo
 		}
 
 		private bool HookKeyDown(Keys keys) {
+			// Mono's list view has already moved its focused row on these keys when they get here
+			// (Windows moves it only after), so the focus follows that row once, keeping the column.
+			if (Type.GetType("Mono.Runtime") != null && this._listView.FocusedItem != null && this.Columns2.Count > 0 && (keys == Keys.Up || keys == Keys.Down || keys == Keys.Home || keys == Keys.End || keys == Keys.PageUp || keys == Keys.PageDown)) {
+				this.Focus(this.Item2Node(this._listView.FocusedItem), this._nFocusedModelColumnIndex >= 0 ? this._nFocusedModelColumnIndex : this.GetModelColumnIndex(0));
+				return false;
+			}
 			switch (keys) {
 
 				case Keys.Space: {
