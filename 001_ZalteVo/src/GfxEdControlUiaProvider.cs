@@ -47,18 +47,18 @@ namespace ZalteVo
         /// </summary>
         protected override IRawElementProviderFragment GetFirstChild()
         {
-            if (_control.HasChildren)
+            if (_control.Cells.Count > 0)
                 return new GfxCellUiaProvider(_control.Cells[0], this, 0, new List<int>());
             else
                 return null;
         }
 
         /// <summary>
-        /// Index is Cells.Count - 1; HasChildren guards the empty case where that would be -1.
+        /// Index is Cells.Count - 1; the count guards the empty case where that would be -1.
         /// </summary>
         protected override IRawElementProviderFragment GetLastChild()
         {
-            if (_control.HasChildren)
+            if (_control.Cells.Count > 0)
                 return new GfxCellUiaProvider(_control.Cells[_control.Cells.Count - 1], this, _control.Cells.Count - 1, new List<int>());
             else
                 return null;

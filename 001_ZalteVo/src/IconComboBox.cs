@@ -29,6 +29,10 @@ namespace ZalteVo
 		/// <param name="ea">The draw item event data.</param>
 		protected override void OnDrawItem(DrawItemEventArgs ea)
 		{
+			// Windows clips an item's drawing to its bounds, Mono does not: clipped here, the clip
+			// restored before the base call.
+			Region clip = ea.Graphics.Clip;
+			ea.Graphics.IntersectClip(ea.Bounds);
 			if (Enabled)
 			{
 				ea.DrawBackground();
@@ -63,6 +67,7 @@ namespace ZalteVo
                                            boundsRect.Top);
                 }
 			}
+			ea.Graphics.Clip = clip;
 			base.OnDrawItem(ea);
 		}
 

@@ -80,7 +80,12 @@ namespace ZalteVo
             // the background of real items is painted.
             if (0 < Items.Count && 0 <= e.Index)
             {
-                e.Graphics.FillRectangle(new SolidBrush(e.BackColor), e.Bounds);
+                // Mono hands a selected item the normal background colour, Windows the highlight.
+                e.Graphics.FillRectangle(new SolidBrush((e.State & DrawItemState.Selected) != 0 ? SystemColors.Highlight : e.BackColor), e.Bounds);
+                // Windows clips an item's drawing to its bounds, Mono does not: clipped here, the
+                // clip restored after the text.
+                Region clip = e.Graphics.Clip;
+                e.Graphics.IntersectClip(e.Bounds);
                 
                 // draw the item focus rect
                 e.DrawFocusRectangle();
@@ -141,6 +146,7 @@ namespace ZalteVo
 
                 e.Graphics.DrawString(
                     sDisplay, Font, brush, rectText);
+                e.Graphics.Clip = clip;
             }
 
         }

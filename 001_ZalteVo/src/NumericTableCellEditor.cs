@@ -47,7 +47,9 @@ namespace ZalteVo
                     BorderStyle = BorderStyle.Fixed3D,
                     Font = cell.Font != null ? cell.Font : tableView.Font,
                     ForeColor = cell.ForeColor,
-                    TextAlign = columnHeader.TextAlign,
+                    // Mono's NumericUpDown puts right-aligned text under its spin buttons.
+                    TextAlign = columnHeader.TextAlign == HorizontalAlignment.Right && Type.GetType("Mono.Runtime") != null
+                        ? HorizontalAlignment.Left : columnHeader.TextAlign,
                     Minimum = _decMinimum,
                     Maximum = _decMaximum,
                     Increment = _decIncrement,

@@ -624,12 +624,15 @@ namespace ZalteVo
 
 		/// <summary>
 		/// The zoom button sits in the lower right corner of the text area, inside the scroll bars.
+		/// Under Mono a button less than 8 pixels higher than its text may show no text, so there
+		/// the button and the zoom value beside it are made that high.
 		/// </summary>
 		private Rectangle ZoomButtonBounds
 		{
 			get
 			{
-				Rectangle rect = new Rectangle(Width - 20, Height - 20, 20, 20);
+				int nHeight = Type.GetType("Mono.Runtime") != null ? Math.Max(20, System.Windows.Forms.TextRenderer.MeasureText("1000 %", _zoomValue.Font).Height + 8) : 20;
+				Rectangle rect = new Rectangle(Width - 20, Height - nHeight, 20, nHeight);
 				rect.Offset(_vertScrollBar.Visible ? -_vertScrollBar.Width : 0, _horzScrollBar.Visible ? -_horzScrollBar.Height : 0);
 				return rect;
 			}

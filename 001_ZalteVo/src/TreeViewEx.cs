@@ -1072,6 +1072,9 @@ namespace ZalteVo
 
         protected override void OnPaint(PaintEventArgs e)
         {
+            // Mono's TreeView paints its own nodes even with UserPaint: they are cleared first
+            // (on Windows the background is already painted, so this changes nothing).
+            e.Graphics.Clear(BackColor);
             base.OnPaint(e);
             // Nodes removed from the tree are dropped from the anchor, caret, pressed node and
             // selection before drawing; each deselection raises SelectionChanged.

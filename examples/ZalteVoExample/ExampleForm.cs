@@ -135,7 +135,8 @@ namespace ZalteVoExample
             tree.ExpandAll();
             TagListView tags = new TagListView { Dock = DockStyle.Fill };
             tags.SetTagListViewItemProvider(new Tags());
-            IconListBox icons = new IconListBox { Dock = DockStyle.Fill };
+            // The system icons are 32 pixels high (Mono has no smaller ones): the rows are made as high.
+            IconListBox icons = new IconListBox { Dock = DockStyle.Fill, FixedItemHeight = 32 };
             icons.Items.AddRange(new object[] { new IconListboxItem("Information", SystemIcons.Information), new IconListboxItem("Warning", SystemIcons.Warning) });
             ZoomableImageListView images = new ZoomableImageListView { Dock = DockStyle.Fill };
             images.SetZoomableImageListViewItemProvider(new Images());
@@ -167,7 +168,7 @@ namespace ZalteVoExample
         private static Control CreateContainers()
         {
             SplitContainerEx split = new SplitContainerEx();
-            ExpandableGroupBox group = new ExpandableGroupBox { Text = "Expandable group", Dock = DockStyle.Top, Height = 120 };
+            ExpandableGroupBox group = new ExpandableGroupBox { Text = "Expandable group", Dock = DockStyle.Top, Height = 120, Collapsible = true };
             group.Controls.Add(new Label { Text = "Collapse me with the header.", AutoSize = true, Location = new Point(10, 30) });
             HeadlineGroupBox headline = new HeadlineGroupBox { Text = "Headline group", Dock = DockStyle.Top, Height = 100 };
             headline.Controls.Add(new Label { Text = "Content", AutoSize = true, Location = new Point(10, 30) });
@@ -183,7 +184,7 @@ namespace ZalteVoExample
         private static Control CreateSmallControls()
         {
             FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown };
-            IconComboBox iconCombo = new IconComboBox { Width = 200 };
+            IconComboBox iconCombo = new IconComboBox { Width = 200, ItemHeight = 32 };
             iconCombo.Items.AddRange(new object[] { new IconComboBoxItem("Information", SystemIcons.Information, 1), new IconComboBoxItem("Error", SystemIcons.Error, 2) });
             iconCombo.SelectedIndex = 0;
             ComboBoxWithToolTips tipCombo = new ComboBoxWithToolTips { Width = 200 };

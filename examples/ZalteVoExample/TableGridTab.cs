@@ -1,4 +1,4 @@
-// The example's table grid tab: string, numeric, choice and toggle cells, each editable.
+// The example's table grid tab: string, numeric, choice, file name and toggle cells, each editable.
 using System.Windows.Forms;
 using ZalteVo;
 
@@ -18,9 +18,11 @@ namespace ZalteVoExample
             table.Columns.Add(new TableColumnHeader { Text = "Mode", Width = 110,
                 Renderer = new FixedChoiceTableCellRenderer(s_modes, HorizontalAlignment.Left), Editor = new FixedChoiceTableCellEditor(s_modes) });
             table.Columns.Add(new TableColumnHeader { Text = "Enabled", Width = 70, Renderer = new ToggleTableCellRenderer(HorizontalAlignment.Center) });
-            AddRow(table, "Conveyor", 1450m, 2, true);
-            AddRow(table, "Pump", 900m, 1, false);
-            AddRow(table, "Fan", 2200m, 0, true);
+            // The file name's editor is a text box whose "..." button opens a file dialog.
+            table.Columns.Add(new TableColumnHeader { Text = "Log file", Width = 160, Editor = new FileDialogTableCellEditor(new OpenFileDialog { CheckFileExists = false }) });
+            AddRow(table, "Conveyor", 1450m, 2, true, "conveyor.log");
+            AddRow(table, "Pump", 900m, 1, false, "pump.log");
+            AddRow(table, "Fan", 2200m, 0, true, "fan.log");
             // A toggle cell flips when its edit begins (F2, space or a click on the focused cell).
             table.BeforeCellEdit += OnBeforeCellEdit;
             table.CellValueChanged += OnCellValueChanged;
@@ -51,8 +53,8 @@ namespace ZalteVoExample
         {
             TableView table = (TableView)sender;
             int nRow = e.Cell.Row;
-            table.Parent.Controls["tableState"].Text = string.Format("{0}: {1} rpm, {2}, {3}", table.Cells[nRow, 0].Value, table.Cells[nRow, 1].Value,
-                s_modes[(int)table.Cells[nRow, 2].Value], (bool)table.Cells[nRow, 3].Value ? "enabled" : "disabled");
+            table.Parent.Controls["tableState"].Text = string.Format("{0}: {1} rpm, {2}, {3}, log {4}", table.Cells[nRow, 0].Value, table.Cells[nRow, 1].Value,
+                s_modes[(int)table.Cells[nRow, 2].Value], (bool)table.Cells[nRow, 3].Value ? "enabled" : "disabled", table.Cells[nRow, 4].Value);
         }
     }
 }
