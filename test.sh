@@ -8,7 +8,7 @@ if [ -z "$DISPLAY" ]; then
   displayfile=$(mktemp)
   Xvfb -displayfd 3 -screen 0 1280x1024x24 3>"$displayfile" &
   trap "kill $! 2>/dev/null; rm -f $displayfile" EXIT
-  while [ ! -s "$displayfile" ]; do kill -0 $! && sleep 0.1; done
+  while [ ! -s "$displayfile" ]; do kill -0 $!; sleep 0.1; done
   export DISPLAY=:$(cat "$displayfile")
 fi
 # The runner runs from the tests' folder, which holds the programs' files, as the programs run from theirs.
