@@ -32,8 +32,7 @@ namespace Tests
                 File.Copy(f, f.Replace(bin, dir + "/"));
             }
             File.Move(Path.Combine(dir, "AutoShop.exe"), Path.Combine(host, "AutoShop.exe"));
-            Directory.CreateDirectory(Path.Combine(host, "Profiles"));
-            File.WriteAllText(Path.Combine(host, "Profiles", "AutoShop(V4.11.0.0).profile"), "p0");
+            Directory.Move(Path.Combine(dir, "Profiles"), Path.Combine(host, "Profiles"));
             string config = Path.Combine(dir, "AutoPkgManager.exe.config");
             File.WriteAllText(config, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(config), "key=\"language\" value=\"[^\"]*\"", "key=\"language\" value=\"en\""));
             return host;
