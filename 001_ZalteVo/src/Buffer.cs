@@ -546,7 +546,8 @@ namespace ZalteVo
 					if (_bNextLineRequested)
 					{
 						_offsetMgr.InvalidateLineContext(i + 1);
-						_synEdControl.TextArea.Invalidate();
+						if (_synEdControl != null)
+							_synEdControl.TextArea.Invalidate();
 					}
                 }
             }
