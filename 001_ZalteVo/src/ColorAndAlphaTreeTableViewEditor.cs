@@ -210,10 +210,12 @@ namespace ZalteVo
                 button.Font = view.Font;
                 button.Tag = cellData;
                 button.Click += new EventHandler(OnButtonClick);
-                boundsEdit.Width = boundsEdit.Width - nButtonWidth - nWidth3;
+                boundsEdit.Width = boundsEdit.Width - nButtonWidth;
 
             }
 
+
+            boundsEdit.Width = boundsEdit.Width - nWidth3;
 
             // Child bounds are relative to the panel, which itself has the cell bounds.
             boundsEdit.Location = Point.Empty;
@@ -222,7 +224,7 @@ namespace ZalteVo
             picker.Bounds = boundsEdit;
 
             object current = node.CellValues[nModelColumnIndex]; // get current value to init color
-            Color selected = new Color();
+            Color selected = Color.Black;
             if (current is Color)
             {
                 Color newCol = new Color();
