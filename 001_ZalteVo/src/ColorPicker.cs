@@ -104,7 +104,7 @@ namespace ZalteVo
                 for (int i = _comboBox.Items.Count - 1; i >= 0; --i)
                 {
                     IColorItem item = (IColorItem)_comboBox.Items[i];
-					if (item is SimpleColorItem && !item.Color.IsNamedColor)
+					if (item is SimpleColorItem && !item.Color.IsNamedColor && (_explicitColors == null || Array.IndexOf(_explicitColors, item) < 0))
                     {
                         _comboBox.Items.Remove(item);
                         break;
