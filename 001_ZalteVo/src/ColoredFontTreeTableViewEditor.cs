@@ -93,6 +93,8 @@ namespace ZalteVo
                 NodeIndexCellData data = new NodeIndexCellData(node, nModelColumnIndex);
 
                 ColorFont colFont = (ColorFont)node.CellValues[nModelColumnIndex];
+                if (colFont == null)
+                    colFont = new ColorFont(Color.Black, null);
 
                 HorizontalAlignment align = view.Columns2[nModelColumnIndex].TextAlign;
                 Rectangle bounds = node.GetBounds(nModelColumnIndex, CellBoundsPortion.Editable);
