@@ -54,7 +54,7 @@ namespace ZalteVo.Common
 								foreach (XmlElement setting in optAdditional.ChildNodes)
 								{
 									if (setting != null)
-										dlgState.OptAdditionalSettings[setting.Name] = setting.InnerXml;
+										dlgState.OptAdditionalSettings[setting.Name] = setting.InnerText;
 								}
 							}
 							// A later entry with the same GUID replaces an earlier one.
