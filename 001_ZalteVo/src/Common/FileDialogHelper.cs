@@ -37,7 +37,7 @@ namespace ZalteVo.Common
 							Guid guid = new Guid(((XmlElement)state)[_stClassGuid].InnerXml);
 							FileDialogState dlgState = new FileDialogState
 							{
-								Directory = ((XmlElement) state)[_stClassDirectory].InnerXml,
+								Directory = ((XmlElement) state)[_stClassDirectory].InnerText,
 								FilterIndex = Int32.Parse(((XmlElement)state)[_stClassFilterIndex].InnerXml)
 							};
 							s_states[guid] = dlgState;
