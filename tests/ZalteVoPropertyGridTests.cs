@@ -116,7 +116,7 @@ namespace Tests
                 Node("Drive", "Drive|Expert", null, 1, Node("Speed", "Drive", 1450, 1), Node("Mode", "Expert", 2, 1)));
             PropertyModel model = provider.Model;
             Assert.Equal(new[] { "General", "Drive", "Expert" }, model.GetCategories());
-            Assert.Equal("General(Name) Drive(Speed Mode)", Tree(model.Sentinel));
+            Assert.Equal("Drive(Mode Speed) General(Name)", Tree(model.Sentinel));
 
             model.SortByCategory = "Expert";
             model.Load();
@@ -128,7 +128,7 @@ namespace Tests
             model.Reload();
             model.Load();
             // A node hidden alone leaves its children in its place.
-            Assert.Equal("General(Name) Speed Mode", Tree(model.Sentinel));
+            Assert.Equal("General(Name) Mode Speed", Tree(model.Sentinel));
             Assert.Null(model.GetModelNode(provider.Roots[1]));
 
             filter.Type = PropertyFilterType.HIDE_ALSO_CHILDS;
@@ -140,11 +140,11 @@ namespace Tests
         public void SortOrdersEachLevelByTypeOrNameBothWays()
         {
             PropertyModel model = Loaded(Node("b", "", 1, 2), Node("A", "", null, 1, Node("z", "", 1, 1), Node("y", "", 1, 1)), Node("c", "", 1, 1)).Model;
-            // By type the sort flags decide; equal flags keep the provider's order.
-            Assert.Equal("A(z y) c b", Tree(model.Sentinel));
+            // By type the sort flags decide; equal flags sort by name.
+            Assert.Equal("A(y z) c b", Tree(model.Sentinel));
             model.SortAscending = false;
             model.Load();
-            Assert.Equal("b A(z y) c", Tree(model.Sentinel));
+            Assert.Equal("b c A(z y)", Tree(model.Sentinel));
 
             model.SortByType = false;
             model.Load();

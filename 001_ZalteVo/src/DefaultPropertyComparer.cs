@@ -36,7 +36,7 @@ namespace ZalteVo
                 if (nSortFlag0 > nSortFlag1)
                     nResult = 1;
                 else if (nSortFlag0 == nSortFlag1)
-                    nResult = 0;
+                    nResult = String.Compare(node0.PropertyItem.Name, node1.PropertyItem.Name, true);
                 else
                     nResult = -1;
             }
