@@ -45,7 +45,7 @@ namespace ZalteVo
 		{
 			// The list holds only the default entry, so any selection means it was picked, and the
 			// short default value is returned instead of its display text.
-			if(((ComboBox)control).SelectedIndex != -1)
+			if(((ComboBox)control).SelectedIndex != -1 || control.Text.Length == 0)
 			{
 				return _defaultValue;
 			}
