@@ -90,7 +90,7 @@ namespace ZalteVo
             // text before showing the tooltip.
             if (!string.IsNullOrWhiteSpace(_stHeaderTooltip) && !_TooltipTimer.Enabled)
             {
-                _TooltipTimer.Interval = _ttHeaderTooltip.InitialDelay;
+                _TooltipTimer.Interval = Math.Max(1, _ttHeaderTooltip.InitialDelay);
                 _TooltipTimer.Enabled = true;
             }
         }
