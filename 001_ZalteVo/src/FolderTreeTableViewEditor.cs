@@ -59,7 +59,7 @@ namespace ZalteVo
                 Location = Point.Empty,
                 Font = tableView.Font,
                 ForeColor = tableView.ForeColor,
-                Text = node.CellValues[nModelColumnIndex].ToString(),
+                Text = cImmediate == '\0' ? Convert.ToString(node.CellValues[nModelColumnIndex]) : cImmediate.ToString(),
                 TextAlign = tableView.Columns2[nModelColumnIndex].TextAlign,
                 Tag = node.CellValues[nModelColumnIndex]
             };
