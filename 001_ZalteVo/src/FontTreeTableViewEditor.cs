@@ -14,8 +14,10 @@ namespace ZalteVo
     {
         public object AcceptEdit(TreeTableViewNode node, Control control)
         {
-            // Returns the raw text. Only the dialog path writes a Font back.
-            return control.Controls[0].Text;
+            // Converts the text back to the type held in the text box's Tag; with no type, returns the raw text.
+            Control tb = control.Controls[0];
+            Type type = tb.Tag as Type;
+            return type != null ? ConvertFromString(tb.Text, type) : tb.Text;
         }
 
         public Control BeginEdit(TreeTableViewNode node, int nModelColumnIndex, char cImmediate, ref bool bEditComplete)
