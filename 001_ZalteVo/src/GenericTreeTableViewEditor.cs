@@ -112,7 +112,12 @@ namespace ZalteVo
 
 			if (propertyItem.EditorFactory != null)
 			{	// if there is a alternative editor, use it
-				return propertyItem.EditorFactory.CreateTreeTableViewEditor(propertyItem.EditorGuid).OneClickEdit(node, nColumnIndex);
+				ITreeTableViewEditor editor = propertyItem.EditorFactory.CreateTreeTableViewEditor(propertyItem.EditorGuid);
+				if (editor == null)
+				{	// default editor
+					editor = TextBoxTreeTableViewEditor.TextBox;
+				}
+				return editor.OneClickEdit(node, nColumnIndex);
 			}
 			else
 			{	// otherwise, use default setting
