@@ -790,7 +790,9 @@ namespace ZalteVo
                 }
                 if (value != this._attributes)
                 {
+                    this._attributes.Changed -= new GfxCellAttributesEventHandler(this.OnAttributeChanged);
                     this._attributes = value;
+                    this._attributes.Changed += new GfxCellAttributesEventHandler(this.OnAttributeChanged);
                     this.OnAllAttributesChanged(EventArgs.Empty);
                 }
             }
