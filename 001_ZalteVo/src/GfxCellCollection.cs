@@ -104,7 +104,7 @@ namespace ZalteVo
         }
 
         /// <summary>
-        /// Container keeps pointing to this collection after the cell is removed.
+        /// Container is cleared when the cell is removed.
         /// </summary>
         private void DetachCell(GfxCell cell)
         {
@@ -112,12 +112,12 @@ namespace ZalteVo
             {
                 if (this._owningCell != null)
                 {
-                    cell.Container = this;
+                    cell.Container = null;
                     this._owningCell.RaiseCellRemoved(new GfxCellEventArgs(cell));
                 }
                 else if (this._owningControl != null)
                 {
-                    cell.Container = this;
+                    cell.Container = null;
                     this._owningControl.RaiseCellRemoved(new GfxCellEventArgs(cell));
                 }
             }
