@@ -28,9 +28,9 @@ namespace ZalteVo
 
             // This is a numeric UI Automation property id given a fixed descriptive string.
             AddStaticProperty(30107, "UI Automation Provider for GfxCell");
-            // AutomationId is the parent path joined by underscores and does not include this
-            // cell's own index.
-            AddStaticProperty(AutomationElementIdentifiers.AutomationIdProperty.Id, String.Join("_", _path));
+            // AutomationId is the parent path followed by this cell's own index, joined by
+            // underscores.
+            AddStaticProperty(AutomationElementIdentifiers.AutomationIdProperty.Id, String.Join("_", _path.Concat(new[] { _nIndexInParent })));
             AddStaticProperty(AutomationElementIdentifiers.IsKeyboardFocusableProperty.Id, true);
 
             AddStaticProperty(AutomationElementIdentifiers.IsControlElementProperty.Id, true);
