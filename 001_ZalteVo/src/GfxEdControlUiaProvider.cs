@@ -89,17 +89,15 @@ namespace ZalteVo
         }
 
         /// <summary>
-        /// The index handed to each provider is the cell's position in SelectedCells, not in Cells,
-        /// so it differs from the index used by GetFirstChild and GetLastChild.
+        /// The index handed to each provider is the cell's position in Cells, matching the index
+        /// used by GetFirstChild and GetLastChild.
         /// </summary>
         public IRawElementProviderSimple[] GetSelection()
         {
             List<IRawElementProviderSimple> selectedCellProviders = new List<IRawElementProviderSimple>();
             foreach (GfxCell selectedCell in _control.SelectedCells)
             {
-                // IndexOf returns the first match, so a cell listed twice in SelectedCells gets
-                // the same index both times.
-                IRawElementProviderSimple selectedCellAccessibility = new GfxCellUiaProvider(selectedCell, this, _control.SelectedCells.IndexOf(selectedCell), new List<int>());
+                IRawElementProviderSimple selectedCellAccessibility = new GfxCellUiaProvider(selectedCell, this, _control.Cells.IndexOf(selectedCell), new List<int>());
                 selectedCellProviders.Add(selectedCellAccessibility);
             }
             return selectedCellProviders.ToArray();
