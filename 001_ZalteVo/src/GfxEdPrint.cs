@@ -71,7 +71,7 @@ namespace ZalteVo
 			nHorzPages = (ptRightBottom.X - ptLeftTop.X) / firstPageRect.Width + 1;
 			// The first page takes firstPageRect.Height and the rest subsequentPageRect.Height.
 			// Example: 2500 high, 1000 first and 800 later gives 1500 / 800 + 2 = 3 rows.
-			nVertPages = (ptRightBottom.Y - ptLeftTop.Y - firstPageRect.Height) / subsequentPageRect.Height + 2;
+			nVertPages = (ptRightBottom.Y - ptLeftTop.Y < firstPageRect.Height) ? 1 : (ptRightBottom.Y - ptLeftTop.Y - firstPageRect.Height) / subsequentPageRect.Height + 2;
 		}
 
 		/// <summary>Initialize the _bounds and _nColumnPages fields</summary>
