@@ -260,9 +260,9 @@ namespace ZalteVo
                 if (value != _alignment)
                 {
                     _alignment = value;
-                    // Dropping the format makes the next paint rebuild it with the new alignment;
-                    // this also discards a Wrap setting made earlier.
-                    _format = null;
+                    // An existing format is updated in place so a Wrap setting made earlier is kept.
+                    if (_format != null)
+                        _format.Alignment = value;
                     OnAlignmentChanged(EventArgs.Empty);
                 }
             }
