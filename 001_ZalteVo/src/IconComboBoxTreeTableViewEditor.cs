@@ -136,9 +136,17 @@ namespace ZalteVo
 		/// <returns></returns>
 		public virtual int GetIndexToSelect(object value)
 		{
-			// Matches the cell value against the items by Equals. A cell that holds a Tag, not an
-			// item, gives -1, which leaves the combo with no selection.
-			return Array.IndexOf(_items, value);
+			// Matches the cell value against the items by Equals, then against the items' Tags.
+			// A value that matches neither gives -1, which leaves the combo with no selection.
+			int index = Array.IndexOf(_items, value);
+			for (int i = 0; index < 0 && i < _items.Length; i++)
+			{
+				if (_items[i] != null && Equals(_items[i].Tag, value))
+				{
+					index = i;
+				}
+			}
+			return index;
 		}
 
 		/// <summary>
