@@ -77,8 +77,8 @@ public class IconTextBoxTreeTableViewEditor
         {
             return String.Empty;
         }
-       // Unlike the renderer, a cell with a null label is not handled here.
-       return cd.Label.ToString();
+       // As in the renderer, a cell with a null label yields an empty string.
+       return cd.Label != null ? cd.Label.ToString() : String.Empty;
     }
 
 
