@@ -315,7 +315,7 @@ namespace ZalteVo
 
 			// With empty text or no items, the first row gets a tentative selection that is
 			// outlined but not filled.
-			if ((stText.Length == 0) || (_items == null) || (_items.Length == 0))
+			if ((stText.Length == 0) || (_items == null) || (_items.Length == 0) || (_itemProvider.ItemCount == 0))
 			{
 				SetSelection(0, false);
 				RefreshScrollBar();
