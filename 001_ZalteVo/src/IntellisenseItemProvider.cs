@@ -346,6 +346,7 @@ namespace ZalteVo
                 {
                     // Clearing makes the full item list show, so the control must be redrawn.
                     ResetFilter();
+                    _bScopeFilterReturnedNull = false;
                     bRefreshControl = true;
                 }
             }
