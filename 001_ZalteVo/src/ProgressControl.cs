@@ -102,7 +102,7 @@ namespace ZalteVo
 
 			// The bar is advanced only while its value is below Maximum.
 			if (_progressBar.Style != ProgressBarStyle.Marquee && _progressBar.Minimum <= _progressBar.Value && _progressBar.Value < _progressBar.Maximum)
-				_progressBar.Value += nItemsCompletedIncrement;
+				_progressBar.Value = Math.Min (_progressBar.Value + nItemsCompletedIncrement, _progressBar.Maximum);
 
 			// Pumps messages so the label repaints and an abort click can be handled during a long
 			// loop on the UI thread.
