@@ -659,7 +659,9 @@ namespace ZalteVo
 
 				if (_tempSelectedNodes != null)
 				{
-					IEnumerator enumSelectedNodes = _treeTableView.SelectedNodes.GetEnumerator();
+					TreeTableViewNode[] releaseSelectedNodes = new TreeTableViewNode[_treeTableView.SelectedNodes.Count];
+					_treeTableView.SelectedNodes.CopyTo(releaseSelectedNodes, 0);
+					IEnumerator enumSelectedNodes = releaseSelectedNodes.GetEnumerator();
 
 					while (enumSelectedNodes.MoveNext())
 					{
