@@ -282,10 +282,9 @@ namespace ZalteVo
                     //Remove the parents node path part first.
                     if (this.PropertyItem.Name.Length > 0)
                     {
-                        // This is a plain substring search, so the name may match inside a longer
-                        // segment. A path that equals the name and nothing more would make
-                        // Substring throw, but that case is caught by the Equals test above.
-                        int iPos = stPath.IndexOf(this.PropertyItem.Name);
+                        // The name must be the first segment of the path, followed by a dot;
+                        // otherwise no child is searched.
+                        int iPos = stPath.StartsWith(this.PropertyItem.Name + ".", StringComparison.Ordinal) ? 0 : -1;
                         if (iPos >= 0)
                         {
                             string stSearchPath = stPath.Substring(iPos + this.PropertyItem.Name.Length + 1);
