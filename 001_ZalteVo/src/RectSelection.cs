@@ -412,8 +412,12 @@ namespace ZalteVo
 			if (nVColumn == nSCol) {	// last element of the line, the first/every selected column
 				if ((nSCol > 0 && nAlternativeSelection < 0) || nAlternativeSelection == nSCol) {
 					return new RectSelection(buffer, StartLine, nSCol - 1, EndLine, nECol);	// increases the block symmetrical
-				} else
+				} else if (nAlternativeSelection >= 0)
 					return new RectSelection(buffer, StartLine, nAlternativeSelection, EndLine, nECol);
+				else {
+					moveCaret = false;
+					return null;	// no changes, the block is already at column 0
+				}
 			} else {	// the (movable) line is not the first line
 				if (nCColumn >= buffer.GetLineLength(nCLine) && nECol > nVColumn) {
 					moveCaret = false;
