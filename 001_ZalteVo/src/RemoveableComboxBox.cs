@@ -132,6 +132,14 @@ namespace ZalteVo
 				// The icon rectangle is recorded for every item that is drawn. Its coordinates
 				// match the list-window mouse coordinates that comboListMouseUp tests. With a
 				// width of 200, the icon covers x 182 to 196.
+				List<int> staleKeys = new List<int>();
+				foreach (KeyValuePair<int, Rectangle> kvp in _itemIconPositonTable)
+				{
+					if (kvp.Key != e.Index && kvp.Value == imgBounds)
+						staleKeys.Add(kvp.Key);
+				}
+				foreach (int key in staleKeys)
+					_itemIconPositonTable.Remove(key);
 				_itemIconPositonTable[e.Index] = imgBounds;
 				itemText = this.Items[e.Index].ToString();
 			}
