@@ -168,9 +168,9 @@ namespace ZalteVo
 		/// <returns></returns>
 		public bool Overlaps(Selection s)
 		{
-			// The first test checks whether Start lies outside s; only then does End decide.
+			// The first test checks whether Start lies outside s; only then do End and enclosure of s decide.
 			if (_nStart < s.Start || _nStart > s.End) {
-				if (_nEnd < s.Start || _nEnd > s.End)
+				if ((_nEnd < s.Start || _nEnd > s.End) && !(_nStart < s.Start && _nEnd > s.End))
 					return false;
 			}
 			return true;
