@@ -230,12 +230,12 @@ namespace ZalteVo
         /// <returns>calculated actual value</returns>
         private int ValueFromPoint(Point point)
         {
-            // The inverse of LayoutSliderParts, with the 3-pixel track inset removed. _min is not
+            // The inverse of LayoutSliderParts, with the 3-pixel track inset removed. _min is
             // added back, and the Value setter clamps the result.
             float totalRange = this._max - this._min;
             float pixelrange = this._scrollwidth / totalRange;
             point.Offset(-3, 0);
-            return (int)(point.X / pixelrange);
+            return (int)(point.X / pixelrange) + this._min;
         }
         #endregion
 
