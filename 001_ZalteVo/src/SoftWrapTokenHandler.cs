@@ -61,7 +61,7 @@ namespace ZalteVo
                     // The break chunk takes over the tail after the last whitespace; that
                     // whitespace token becomes the end of its row.
                     fakeSpace.Next = _end.Next;
-                    _end.Prev      = fakeSpace;
+                    _end.Next.Prev = fakeSpace;
                     _end.Next      = null;
 
                     // set new length of token
