@@ -86,6 +86,8 @@ namespace ZalteVo
                         g.DrawString(ex.Message, cellFont, Brushes.Red, rtBounds, _format);
                     }
                 }
+
+                foreBrush.Dispose();
             }
         }
 
