@@ -525,16 +525,16 @@ namespace ZalteVo
                     continue;
                 }
                 string stHardLine = _buffer.GetLineText(i);
-                bool bOnlyTabs = false;
+                bool bOnlyTabs = true;
                 foreach (char ch in stHardLine) {
                     if (ch != '\t' && ch != ' ') {
                         bOnlyTabs = false;
                     }
-                    if (bOnlyTabs) {
+                    if (!bOnlyTabs) {
                         break;
                     }
                 }
-                if (!bOnlyTabs) {
+                if (bOnlyTabs) {
                     nCaretNew = _buffer.GetLineStartOffset(i);
                     break;
                 }
@@ -760,16 +760,16 @@ namespace ZalteVo
                     continue;
                 }
                 string stHardLine = _buffer.GetLineText(i);
-                bool bOnlyTabs = false;
+                bool bOnlyTabs = true;
                 foreach (char ch in stHardLine) {
                     if (ch != '\t' && ch != ' ') {
                         bOnlyTabs = false;
                     }
-                    if (bOnlyTabs) {
+                    if (!bOnlyTabs) {
                         break;
                     }
                 }
-                if (!bOnlyTabs) {
+                if (bOnlyTabs) {
                     nCaretNew = _buffer.GetLineEndOffset(i) - 1;
                     break;
                 }
