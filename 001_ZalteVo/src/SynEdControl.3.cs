@@ -313,11 +313,10 @@ namespace ZalteVo
 									{
 										int innerOffset;
 										// Find position on line
-										int pos = _buffer.GetLineStartOffset(i) + 
-											_buffer.FindOffsetByVirtualColumn(i, colv - 1, out innerOffset);
+										int pos = _buffer.FindOffsetByVirtualColumn(i, colv - 1, out innerOffset);
 										if (pos != -1)
 										{
-											_buffer.Remove(pos, 1);
+											_buffer.Remove(_buffer.GetLineStartOffset(i) + pos, 1);
 										}
 									}
 								}
@@ -444,11 +443,10 @@ namespace ZalteVo
 									{
 										int innerOffset;
 										// Find position on line
-										int pos = _buffer.GetLineStartOffset(i) + 
-											_buffer.FindOffsetByVirtualColumn(i, colv, out innerOffset);
+										int pos = _buffer.FindOffsetByVirtualColumn(i, colv, out innerOffset);
 										if (pos != -1)
 										{
-											_buffer.Remove(pos, 1);
+											_buffer.Remove(_buffer.GetLineStartOffset(i) + pos, 1);
 										}
 									}
 								}
@@ -1181,17 +1179,20 @@ namespace ZalteVo
 							_buffer.Remove(pos - toDelete.Length, toDelete.Length);
 						}
 					}
-					// The new rectangle is built even when nothing was removed. For example, with
+					// The new rectangle is built only when the whitespace was removed. For example, with
 					// 3 lines and a 4-character unit, start moves by 4 and end by 12.
-					newSel = new RectSelection(startLine, start - toDelete.Length, endLine,
-						end - toDelete.Length * (endLine - startLine + 1));
+					if (bCanDelete)
+					{
+						newSel = new RectSelection(startLine, start - toDelete.Length, endLine,
+							end - toDelete.Length * (endLine - startLine + 1));
+					}
 				}
 				finally
 				{
 					_buffer.EndCompoundAction();
 				}
 				// If selection is still present, update it
-				if (Selection != null)
+				if (Selection != null && newSel != null)
 				{
 					SetSelection(newSel);						// Update selection
 				}
@@ -1261,6 +1262,10 @@ namespace ZalteVo
 		/// </summary>
 		public void JoinLines()
 		{
+			if (!_buffer.Modifiable)
+			{
+				return;
+			}
 			int lineEnd = _buffer.GetLineEndOffset(_nCaretLine);
 			// lineEnd is past the buffer length only on the last line, which has no following line
 			// to join.
