@@ -702,9 +702,9 @@ namespace ZalteVo
                         // want to break the line there, and not below
                         if (bSpaceInserted
                             && currentLineWidth == maxLen
-                            && pos == this._nCaret - 1)
+                            && pos == position - 1)
                         {
-                            insertNewLinePos = this._nCaret;
+                            insertNewLinePos = position;
                             bInsertedNewLine = true;
                         }
                         else if (currentLineWidth >= maxLen && lastPossibleNewLinePos != -1)
