@@ -935,6 +935,7 @@ namespace ZalteVo
                 // back in the same place.
                 if (_nDndSourceOffset >= 0
                  && _nDndSourceLength >= 0
+                 && _nDndCaret >= 0
                  && !IsDndCaretInSelection())
                 {
                     _buffer.Remove(_nDndSourceOffset, _nDndSourceLength);
@@ -1205,8 +1206,8 @@ namespace ZalteVo
         {
             int nStartLine = _buffer.FindLineByOffset(nOffset);
             int nEndLine = _buffer.FindLineByOffset(nOffset + nLength);
-            // Line count covers every touched line; an edit within one line gives 1.
-            this.RepaintAndScroll(nStartLine, nEndLine - nStartLine + 1);
+            // A mark within one line gives 0, so only that line is repainted and the view stays.
+            this.RepaintAndScroll(nStartLine, nEndLine - nStartLine);
 
             // Inside a transaction the completion is left for the transaction's end.
             if (!_buffer.TransactionInProgress)
@@ -1225,7 +1226,7 @@ namespace ZalteVo
         {
             int nStartLine = _buffer.FindLineByOffset(nOffset);
             int nEndLine = _buffer.FindLineByOffset(nOffset + nLength);
-            this.RepaintAndScroll(nStartLine, nEndLine - nStartLine + 1);
+            this.RepaintAndScroll(nStartLine, nStartLine - nEndLine);
 
             if (!_buffer.TransactionInProgress)
             {
