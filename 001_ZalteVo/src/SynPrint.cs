@@ -135,7 +135,9 @@ namespace ZalteVo {
 							/* Detect page bottom crossing */
 							if(ptChars.Y + nLineHeight > rectPage.Bottom) {
 								nConsumedHeight = ptChars.Y - rectPage.Top;
-								_nChunk--;
+								if(chunk.Text != "\r" && chunk.Text != "\n" && chunk.Text != "\r\n") {
+									_nChunk--;
+								}
 								return true;
 							}
 
