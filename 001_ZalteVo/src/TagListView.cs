@@ -330,7 +330,7 @@ namespace ZalteVo
       SetRemainingSpace(rectIndex, _positions.Count, maxWidth - width);
 
       _iNecessaryHeight = (rowCount + 1) * iRowHeight;
-      _dummy.SetBounds(0, _iNecessaryHeight, 1, 1);
+      _dummy.SetBounds(0, _iNecessaryHeight + AutoScrollPosition.Y, 1, 1);
 
       // One spare row plus 5 px, then scaled by the height factor from ScaleControl. Example: 3
       // rows of 22 gives 66 + 22 + 5 = 93.
