@@ -1023,8 +1023,8 @@ namespace ZalteVo
 				// index, so a removed selected index would otherwise select whatever row slides
 				// into it.
 				for (int i = 0; i < nLength; i++) {
-					if (_items[nIndex].Selected) {
-						_items[nIndex].Selected = false;
+					if (_items[nIndex + i].Selected) {
+						_items[nIndex + i].Selected = false;
 					}
 				}
 				for (int i = 0; i < nLength; i++) {
@@ -4569,7 +4569,7 @@ namespace ZalteVo
 			if (InvokeRequired) {
 				// Model events may arrive on other threads and are marshalled to the UI thread
 				// before the view is touched.
-				Invoke(new TreeTableModelEventHandler((sender1, e1) => UpdateModelNode(e1.Child, e1)));
+				Invoke(new TreeTableModelEventHandler((sender1, e1) => UpdateModelNode(e1.Child, e1)), sender, e);
 			}
 			else {
 				UpdateModelNode(e.Child, e);
@@ -4587,7 +4587,7 @@ namespace ZalteVo
 
 		private void OnModelInserted(object sender, TreeTableModelEventArgs e) {
 			if (InvokeRequired) {
-				Invoke(new TreeTableModelEventHandler((sender1, e1) => InsertModelNode(e1.Parent, e1.ChildIndex, e1.Child)));
+				Invoke(new TreeTableModelEventHandler((sender1, e1) => InsertModelNode(e1.Parent, e1.ChildIndex, e1.Child)), sender, e);
 			}
 			else {
 				InsertModelNode(e.Parent, e.ChildIndex, e.Child);
@@ -4596,7 +4596,7 @@ namespace ZalteVo
 
 		private void OnModelRemoved(object sender, TreeTableModelEventArgs e) {
 			if (InvokeRequired) {
-				Invoke(new TreeTableModelEventHandler((sender1, e1) => RemoveModelNode(e1.Parent, e1.ChildIndex, e1.Child)));
+				Invoke(new TreeTableModelEventHandler((sender1, e1) => RemoveModelNode(e1.Parent, e1.ChildIndex, e1.Child)), sender, e);
 			}
 			else {
 				RemoveModelNode(e.Parent, e.ChildIndex, e.Child);
@@ -4605,7 +4605,7 @@ namespace ZalteVo
 
 		private void OnModelStructureChanged(object sender, TreeTableModelEventArgs e) {
 			if (InvokeRequired) {
-				Invoke(new TreeTableModelEventHandler((sender1, e1) => OnModelStructureChanged(sender1, e1)));
+				Invoke(new TreeTableModelEventHandler((sender1, e1) => OnModelStructureChanged(sender1, e1)), sender, e);
 			}
 			else {
 				// The stored sets are swapped out so that a structure change does not overwrite a
