@@ -505,6 +505,12 @@ namespace ZalteVo
         {
             ArrayList selRange = new ArrayList();
 
+            // Without an anchor in this tree, the range is the end node alone.
+            if (startNode == null || startNode.TreeView != this)
+            {
+                startNode = endNode;
+            }
+
             if (CompareNodes(startNode, endNode) > 0)
             {
                 TreeNode tempNode = startNode;
