@@ -76,7 +76,7 @@ namespace ZalteVo
             _undoList.Insert(_nUndoPos++, action);
             // Example: count 5, pos 3 before the insert; pos becomes 4, so indices 4 and 5 (the
             // old redo entries, shifted by the insert) are removed, leaving 4 entries.
-            for (int i = _nUndoCount - 1; i >= _nUndoPos; i--)
+            for (int i = _nUndoCount; i >= _nUndoPos; i--)
                 _undoList.RemoveAt(i);
             // Caps history at the buffer's UndoCount setting by discarding the oldest entry; only
             // one is dropped per call, which is enough because each call adds exactly one.
@@ -86,6 +86,14 @@ namespace ZalteVo
                 _nUndoPos--;
             }
             // After an edit there is nothing to redo, so count and position are equal.
+            _nUndoCount = _nUndoPos;
+        }
+
+        private void DiscardRedo()
+        {
+            if (_compoundAction != null)
+                return;
+            _undoList.RemoveRange(_nUndoPos, _nUndoCount - _nUndoPos);
             _nUndoCount = _nUndoPos;
         }
 
@@ -158,6 +166,7 @@ namespace ZalteVo
                 {
                     lastInsertAction.Text = stText + lastInsertAction.Text;
                     lastInsertAction.Length += nLength;
+                    DiscardRedo();
                     return;
                 }
                 // New text directly after the earlier run is appended.
@@ -165,6 +174,7 @@ namespace ZalteVo
                 {
                     lastInsertAction.Text = lastInsertAction.Text + stText;
                     lastInsertAction.Length += nLength;
+                    DiscardRedo();
                     return;
                 }
             }
@@ -216,6 +226,7 @@ namespace ZalteVo
                 {
                     lastRemoveAction.Text = lastRemoveAction.Text + stText;
                     lastRemoveAction.Length += nLength;
+                    DiscardRedo();
                     return;
                 }
 
@@ -227,6 +238,7 @@ namespace ZalteVo
                     lastRemoveAction.Text = stText + lastRemoveAction.Text;
                     lastRemoveAction.Length += nLength;
                     lastRemoveAction.Offset = nOffset;
+                    DiscardRedo();
                     return;
                 }
             }
