@@ -39,7 +39,7 @@ namespace ZalteVo
             // Any other non-null value is used as a list of bar values.
             var values = (value as LList<object>);
 
-            if (values.Count > 0)
+            if ((values != null) && (values.Count > 0))
             {
                 Rectangle bounds = node.GetBounds(nModelColumnIndex, CellBoundsPortion.CellLabel);
                 int width = 0;
