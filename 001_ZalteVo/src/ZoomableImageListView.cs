@@ -234,14 +234,15 @@ namespace ZalteVo
             // scale image if necessary - uses cached images too
             Image imgToDraw = img;            
             // An image that fits is drawn unscaled. A scaled bitmap is built once per item and
-            // reused until the zoom changes.
-            if ( (ratioWidth > 1.0 || ratioHeight > 1.0) && !_ImageCache.TryGetValue( imageitem, out imgToDraw ) ) {
+            // reused until the zoom or the item's image changes.
+            if ( (ratioWidth > 1.0 || ratioHeight > 1.0) && ( !_ImageCache.TryGetValue( imageitem, out imgToDraw ) || !ReferenceEquals( imgToDraw.Tag, img ) ) ) {
               Bitmap scaledImg = new Bitmap(imgDrawingBounds.Width, imgDrawingBounds.Height);
               Graphics g = Graphics.FromImage( scaledImg );
               g.DrawImage( img, 0, 0, imgDrawingBounds.Width, imgDrawingBounds.Height );
               g.Dispose();
+              scaledImg.Tag = img;
               imgToDraw = scaledImg;
-              _ImageCache.Add( imageitem, imgToDraw );
+              _ImageCache[ imageitem ] = imgToDraw;
             } // if
             e.Graphics.DrawImage( imgToDraw, imgDrawingBounds );            
           }
