@@ -18,7 +18,7 @@ namespace AutoPkgManager
         /// Install and uninstall both use this root, so uninstall deletes exactly what install
         /// unpacked.
         /// </summary>
-        private static string ExternalCompileToolFolderNameTemporary = "D:\\Program Files\\ExternalCompileTool";
+        private static string ExternalCompileToolFolderNameTemporary = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), ExternalCompileToolFolderName);
 
         TargzPkgHandle TargzPkg = new TargzPkgHandle();
         EnvironmentVariable EnvironmentHelper = new EnvironmentVariable();
