@@ -298,7 +298,7 @@ namespace AutoPkgManager
         {
             if (!File.Exists(sPath))
                 return 0;
-            IntPtr vHandle = _lopen(sPath, OF_READWRITE | OF_SHARE_DENY_NONE);
+            IntPtr vHandle = new IntPtr(unchecked((int)_lopen(sPath, OF_READWRITE | OF_SHARE_DENY_NONE).ToInt64()));
 
             if (vHandle == HFILE_ERROR)
             {
