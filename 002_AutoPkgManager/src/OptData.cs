@@ -477,6 +477,10 @@ namespace AutoPkgManager
             {
                 return;
             }
+            if (oldOptDic.OptDictionaryEntrys == null)
+            {
+                oldOptDic.OptDictionaryEntrys = new Entry[0];
+            }
             List<Entry> listAdd = new List<Entry>();
             foreach (Entry iEntry in newOptDic.OptDictionaryEntrys)
             {
@@ -492,7 +496,7 @@ namespace AutoPkgManager
             {
                 return;
             }
-            // Throws if the old dictionary had no entries, because its array is then null.
+            // An old dictionary without entries was given an empty array above, so it is not null here.
             int newLenth = oldOptDic.OptDictionaryEntrys.Length + listAdd.Count;
             int nIndex = oldOptDic.OptDictionaryEntrys.Length;
             var newEntry = new Entry[newLenth];
@@ -591,6 +595,14 @@ namespace AutoPkgManager
         /// </summary>
         private static void SynEntryValueArray(ValueArray oldEntryValue, ValueArray NewEntryValue)
         {
+            if (NewEntryValue.ValueArraySingles == null)
+            {
+                return;
+            }
+            if (oldEntryValue.ValueArraySingles == null)
+            {
+                oldEntryValue.ValueArraySingles = new KeySingle[0];
+            }
             List<KeySingle> listAdd = new List<KeySingle>();
             foreach (KeySingle iSingle in NewEntryValue.ValueArraySingles)
             {
@@ -622,6 +634,10 @@ namespace AutoPkgManager
         /// </summary>
         private static void SynEntryValueDictionary(EntryValue oldEntryValue, EntryValue NewEntryValue)
         {
+            if (oldEntryValue.EntryValueDic == null)
+            {
+                oldEntryValue.EntryValueDic = new OptDictionary[0];
+            }
             List<OptDictionary> listAdd = new List<OptDictionary>();
             foreach (OptDictionary iOptDic in NewEntryValue.EntryValueDic)
             {
