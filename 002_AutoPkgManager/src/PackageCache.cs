@@ -159,7 +159,7 @@ namespace AutoPkgManager
             {
                 if (_SoftwarePackageList == null)
                 {
-                    _SoftwarePackageList = new List<Package>();
+                    GetSoftwarePackage();
                 }
                 // Removing and then breaking out of the loop avoids changing the list during
                 // enumeration. At most one entry with the same name is dropped.
@@ -181,7 +181,7 @@ namespace AutoPkgManager
             {
                 if (_OtherPackageList == null)
                 {
-                    _OtherPackageList = new List<Package>();
+                    GetUnSoftwarePackage();
                 }
                 foreach (Package iPk in _OtherPackageList)
                 {
@@ -243,13 +243,13 @@ namespace AutoPkgManager
             bool bRet = false;
             try
             {
-                if (_SoftwarePackageList.Contains(pk))
+                if (GetSoftwarePackage().Contains(pk))
                 {
                     _SoftwarePackageList.Remove(pk);
                     bRet = true;
                     _nPackageCnt--;
                 }
-                else if (_OtherPackageList.Contains(pk))
+                else if (GetUnSoftwarePackage().Contains(pk))
                 {
                     _OtherPackageList.Remove(pk);
                     bRet = true;
