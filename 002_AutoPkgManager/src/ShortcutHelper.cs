@@ -202,9 +202,9 @@ namespace AutoPkgManager
                         string sFstName = softwarename.Remove(n);
                         softwarename = softwarename.Substring(n + 1);
                         sTmp = GetShortcutTarget(sFstName, softwarename);
-                        // Only a shortcut with a non-empty target is removed, and it is unpinned
-                        // before the file is deleted.
-                        if (!String.IsNullOrEmpty(sTmp))
+                        // Only a shortcut whose target file is the AutoShop program is removed, and
+                        // it is unpinned before the file is deleted.
+                        if (!String.IsNullOrEmpty(sTmp) && Path.GetFileName(sTmp).IndexOf("AutoShop", StringComparison.OrdinalIgnoreCase) != -1)
                         {
                             LockApp(sItem, false);
                             System.IO.File.Delete(sItem);
