@@ -56,7 +56,10 @@ namespace AutoPkgManager
             // This changes the working directory for the whole process, because entries below are
             // written using their relative names. It is restored at the end.
             Environment.CurrentDirectory = targetPath;
+            bool bLinksCreated = true;
 
+            try
+            {
             using (GZipInputStream gzipInputStream = new GZipInputStream(File.OpenRead(sourceFile)))
             {
                 // Entry names are decoded as ASCII.
@@ -102,14 +105,19 @@ namespace AutoPkgManager
                             }
                             else if (IsInsideDirectory(baseDir, Path.Combine(outputDir, header.LinkName.ToString())))
                             {
-                                CreateSymbolicLink(outputFile, header.LinkName.ToString(), 0);
+                                if (!CreateSymbolicLink(outputFile, header.LinkName.ToString(), 0))
+                                    bLinksCreated = false;
                             }
                         }
                     }
                 }
             }
-            Environment.CurrentDirectory = currentDir;
-            return true;
+            }
+            finally
+            {
+                Environment.CurrentDirectory = currentDir;
+            }
+            return bLinksCreated;
         }
 
         private static bool IsInsideDirectory(string baseDir, string relativePath)
