@@ -358,7 +358,7 @@ namespace AutoPkgUpdater
              return 0;
           }
           IntPtr vHandle = FileHelp._lopen(sPath, FileHelp.OF_READWRITE | FileHelp.OF_SHARE_DENY_NONE);
-          if (vHandle == FileHelp.HFILE_ERROR)
+          if (unchecked((int)vHandle.ToInt64()) == FileHelp.HFILE_ERROR.ToInt32())
           {
             return 2;  
           }
