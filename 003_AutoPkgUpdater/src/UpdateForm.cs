@@ -68,9 +68,13 @@ namespace AutoPkgUpdater
                 UpdateProgramInformation(Properties.Resources.UpdatingFile);
                 Thread.Sleep(100);
                 Application.DoEvents();
-                // The copy result is stored, but the manager is restarted whether or not the copy
-                // succeeded.
+                // The copy result is stored, and the manager is restarted only if the copy
+                // succeeded; CopyDirectory has already shown why it failed.
                 UpdateSuccess = FileHelp.CopyDirectory(Program.Source, Program.Target, true);
+                if (!UpdateSuccess)
+                {
+                    Environment.Exit(0);
+                }
                 //启动管理器
                 Program.SwitchToProcess(AutoPkgManagerAppName, new string[] {Program.UpdatePath,"1" });
             }
