@@ -77,7 +77,7 @@ namespace ZalteVo
             tb.Location = Point.Empty;
             tb.Font = tableView.Font;
             tb.ForeColor = tableView.ForeColor;
-            tb.Text = oValue.ToString();
+            tb.Text = cImmediate == '\0' ? Convert.ToString(oValue) : cImmediate.ToString();
             tb.TextAlign = alignment;
             tb.Tag = oValue;
 
