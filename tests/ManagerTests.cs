@@ -358,6 +358,12 @@ namespace Tests
 
             Entry[] entries = OptDataParse.Parse(Path.Combine(dir, "old.xml")).GetOptDic("Main", "D").OptDictionaryEntrys;
             Assert.Equal(new[] { "user=mine", "shared=new", "added=x" }, Array.ConvertAll(entries, e => e.EntryKey.keySingle.KeySingleValue + "=" + e.entryValue.EntryValueSingle.SingleValue));
+
+            // An installed dictionary without entries takes the new ones.
+            File.WriteAllText(Path.Combine(dir, "empty.xml"), string.Format(opt, ""));
+            installed = OptDataParse.Parse(Path.Combine(dir, "empty.xml"));
+            OptDataParse.SynNewOptDataFile(installed, OptDataParse.Parse(Path.Combine(dir, "new.xml")));
+            Assert.Equal(2, installed.GetOptDic("Main", "D").OptDictionaryEntrys.Length);
         }
     }
 }

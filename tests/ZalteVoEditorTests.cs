@@ -50,6 +50,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ParagraphMovesStopAtBlankLines()
+        {
+            _editor.Text = "a\nb\n \nc\n\nd";
+            _editor.CaretPosition = 0;
+            _editor.GotoNextParagraph(false);
+            Assert.Equal(2, _editor.CaretLine);
+            _editor.GotoNextParagraph(false);
+            Assert.Equal(4, _editor.CaretLine);
+            _editor.GotoPrevParagraph(false);
+            Assert.Equal(2, _editor.CaretLine);
+        }
+
+        [Fact]
         public void BufferKeepsItsLinesThroughInsertAndRemove()
         {
             Buffer buffer = _editor.Buffer;
@@ -107,6 +120,12 @@ namespace Tests
 
             // A new edit that does not continue the last one drops what could be redone.
             buffer.Insert(2, "z");
+            Assert.False(buffer.CanRedo);
+            // So does one that continues the edit before the undone one.
+            buffer.Remove(0, 1);
+            buffer.Undo();
+            buffer.Insert(3, "y");
+            Assert.Equal("cazyb ", _editor.Text);
             Assert.False(buffer.CanRedo);
             Assert.Throws<InvalidOperationException>(() => buffer.EndCompoundAction());
         }
