@@ -165,7 +165,7 @@ namespace ZalteVo
             HorizontalAlignment nAlign = view.Columns2[nModelColumnIndex].TextAlign;
             Rectangle boundsEdit = node.GetBounds(nModelColumnIndex, CellBoundsPortion.Editable);
 
-            Rectangle boundsDel9ug = boundsEdit;
+            Rectangle boundsSlider = boundsEdit;
 
 
             Panel pnl = new Panel();
@@ -247,10 +247,10 @@ namespace ZalteVo
             
             // The alpha control fills the right half of the panel and matches the picker's
             // enlarged height.
-            boundsDel9ug = new Rectangle(new Point(boundsDel9ug.Width - nWidth3, 0),new Size( nWidth3, boundsEdit.Height));
+            boundsSlider = new Rectangle(new Point(boundsSlider.Width - nWidth3, 0),new Size( nWidth3, boundsEdit.Height));
 
             // init value                
-            colSlider.Initialize(boundsDel9ug, Convert.ToInt32(selected.A), picker.Color);
+            colSlider.Initialize(boundsSlider, Convert.ToInt32(selected.A), picker.Color);
             #endregion
 
 
