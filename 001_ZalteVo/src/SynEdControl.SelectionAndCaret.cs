@@ -610,7 +610,7 @@ namespace ZalteVo
             if (HandleSelectionModeSwitchBackward(bSelect))
                 return;
 
-            int nBaretNew;
+            int nCaretNew;
             if (_nCaret == _buffer.GetLineStartOffset(_nCaretLine)) {
                 int nNewHardLine = _fvm.GetPrevVisibleLine(_nCaretLine);
                 if (nNewHardLine == -1) {
@@ -618,9 +618,9 @@ namespace ZalteVo
                     // the caret's line
                     return;
                 }
-                nBaretNew = _buffer.GetLineEndOffset(nNewHardLine) - 1;
+                nCaretNew = _buffer.GetLineEndOffset(nNewHardLine) - 1;
             } else {
-                nBaretNew = _nCaret - 1;
+                nCaretNew = _nCaret - 1;
             }
 
             bool bMoveCaret = true;
@@ -632,16 +632,16 @@ namespace ZalteVo
 
                         if (selectionNew == null) {
                             if (bMoveCaret)
-                                MoveCaretPosition(nBaretNew);
+                                MoveCaretPosition(nCaretNew);
                             return;
                         }
 
                         SetSelection(selectionNew);
                     } else {
-                        ExtendSelection(_nCaret, nBaretNew);
+                        ExtendSelection(_nCaret, nCaretNew);
                     }
                 } else {
-                    ExtendSelection(_nCaret, nBaretNew);
+                    ExtendSelection(_nCaret, nCaretNew);
                 }
 
             } else {
@@ -651,7 +651,7 @@ namespace ZalteVo
 
             }
             if (bMoveCaret) {
-                MoveCaretPosition(nBaretNew);
+                MoveCaretPosition(nCaretNew);
             }
         }
 
