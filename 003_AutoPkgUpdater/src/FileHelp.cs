@@ -357,8 +357,8 @@ namespace AutoPkgUpdater
           {
              return 0;
           }
-          IntPtr vHandle = FileHelp._lopen(sPath, FileHelp.OF_READWRITE | FileHelp.OF_SHARE_DENY_NONE);
-          if (unchecked((int)vHandle.ToInt64()) == FileHelp.HFILE_ERROR.ToInt32())
+          IntPtr vHandle = new IntPtr(unchecked((int)FileHelp._lopen(sPath, FileHelp.OF_READWRITE | FileHelp.OF_SHARE_DENY_NONE).ToInt64()));
+          if (vHandle == FileHelp.HFILE_ERROR)
           {
             return 2;  
           }
