@@ -231,6 +231,14 @@ namespace Tests
             Call(form, "InitPackList");
             Assert.Equal("4.11.0.1", Field<TreeListView>(form, "PackageInfoTreeView").Items[0].SubItems[2].Text);
             form.Dispose();
+
+            // A backed-up file that is no longer installed, alone in its record, is put back.
+            string backup = Path.Combine(Host, "BackUp", "gone");
+            Directory.CreateDirectory(Path.Combine(backup, "Profiles"));
+            File.WriteAllText(Path.Combine(backup, "Profiles", "Gone.txt"), "gone");
+            UnInstallHelper.StartUnInstall(new BackUpFileInfoDefine { PackageType = "1", BackupFileDictionary = backup, BkFileInfo = new BkFileInfoDefine { BkFiles = new[] {
+                new BkFileDefine { FileName = "Gone.txt", InstallPath = Host + "\\Profiles\\Gone.txt", NewAddFlag = "False", DetFlag = "False" } } } });
+            Assert.Equal("gone", File.ReadAllText(Path.Combine(Host, "Profiles", "Gone.txt")));
         }
 
         [Fact]
@@ -238,7 +246,7 @@ namespace Tests
         {
             string host = NewHost();
             Install(host, P2(host), "4.11.0.2");
-            foreach (string[] c in new[] { new[] { "4.11.0.1", "4.11.0.0", "IsVersionIncrement" }, new[] { "4.11.0.2", "4.11.0.0", "installed" }, new[] { "4.12.0.1", "4.12.0.0", "IsVersionMatch" }, new[] { "4.11.0.3", "4.12.0.0|4.11.0.0", "" }, new[] { "4.11.0.4", "4.12.0.0|4.13.0.0", "NoHostVersion" } })
+            foreach (string[] c in new[] { new[] { "4.11.0.1", "4.11.0.0", "IsVersionIncrement" }, new[] { "4.11.0.2", "4.11.0.0", "installed" }, new[] { "4.12.0.1", "4.12.0.0", "IsVersionMatch" }, new[] { "4.11.0.3", "4.12.0.0|4.11.0.0", "" }, new[] { "4.11.3", "4.11.0.0", "" }, new[] { "4.11.0.4", "4.12.0.0|4.13.0.0", "NoHostVersion" } })
             {
                 string dir = Path.Combine(host, "ini" + c[0] + c[2]);
                 Directory.CreateDirectory(dir);
@@ -309,13 +317,19 @@ namespace Tests
             string host = NewHost();
             Install(host, P1(host), "4.11.0.1");
             File.Copy(P2(host), Path.Combine(host, "p2.autopkg"));
-            InHost(host, CancelInstall);
+            // The user confirms Cancel once the first file has been installed.
+            InHost(host, () => CancelInstall(data => Field<bool>(data, "_bFinishBackup")));
             Assert.Equal("v1", File.ReadAllText(Path.Combine(host, "Profiles", "Settings.txt")));
             Assert.False(File.Exists(Path.Combine(host, "Profiles", "AutoShop(V4.11.0.2).profile")));
             Assert.DoesNotContain("4.11.0.2", File.ReadAllText(Path.Combine(host, "BackUp", "PackageCache.xml")));
+
+            // A Cancel during the backup, once the file that the package deletes is gone, puts it back.
+            File.WriteAllText(Path.Combine(host, "Profiles", "Old.txt"), "old");
+            InHost(host, () => CancelInstall(data => !File.Exists(Path.Combine(Host, "Profiles", "Old.txt"))));
+            Assert.Equal("old", File.ReadAllText(Path.Combine(host, "Profiles", "Old.txt")));
         }
 
-        static void CancelInstall()
+        static void CancelInstall(Func<InstallPackageData, bool> stop)
         {
             var form = new MainForm(new string[0]);
             string pkg = Path.Combine(Host, "p2.autopkg");
@@ -323,8 +337,7 @@ namespace Tests
             var install = new InstallForm(pkg, null, true, false);
             var page = (PackageInstallForm)Field<List<Form>>(install, "_PageList")[1];
             InstallPackageData data = Field<InstallPackageData>(page, "_InstallData");
-            // The user confirms Cancel once the first file has been installed.
-            data.OnUpdateProcess += (s, e) => { if (Field<bool>(data, "_bFinishBackup")) page.StopInstall(); };
+            data.OnUpdateProcess += (s, e) => { if (stop(data)) page.StopInstall(); };
             data.StartInstall();
             form.Dispose();
         }

@@ -227,6 +227,20 @@ namespace Tests
                 while (print.PrintPage(g, new Rectangle(0, 0, 1000, 1000), out consumed))
                     pages++;
             Assert.Equal(9, pages);
+
+            // At half scale, the second page's part of the cells starts at the page's corner.
+            print = new GfxEdPrint(editor);
+            using (var bitmap = new Bitmap(10, 10))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                print.PrintPage(g, new Rectangle(50, 50, 1000, 1000), 0.5f, out consumed);
+                g.ResetTransform();
+                print.PrintPage(g, new Rectangle(50, 50, 1000, 1000), 0.5f, out consumed);
+                var corner = new[] { new PointF(1000, 0) };
+                g.Transform.TransformPoints(corner);
+                Assert.Equal(new PointF(50, 50), corner[0]);
+                Assert.Equal(new RectangleF(1000, 0, 1000, 1000), g.ClipBounds);
+            }
         }
     }
 }

@@ -62,7 +62,30 @@ namespace Tests
 
                 Assert.Equal(new object[] { "Water pump", 2 }, changed);
                 GC.KeepAlive(handler);
+
+                // A row that holds no cells is not edited.
+                table.Cells.AddRow();
+                Assert.False(table.BeginEdit(1, 0));
+
+                // An edit that the editor rejects is reopened, after its message, and stays the
+                // one edit when another cell is asked for.
+                table.Cells[0, 0].Editor = new RejectingEditor();
+                Assert.True(table.BeginEdit(0, 0));
+                var closer = new Timer { Interval = 200, Enabled = true };
+                closer.Tick += (sender, e) => { foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray()) open.Close(); };
+                Assert.False(table.BeginEdit(0, 2));
+                closer.Dispose();
+                Assert.Single(table.Controls[0].Controls.OfType<TextBox>());
+                Assert.Empty(table.Controls[0].Controls.OfType<ComboBox>());
             }
+        }
+
+        /// <summary>Edits in a text box and rejects every value, as a validating editor does.</summary>
+        class RejectingEditor : ITableCellEditor
+        {
+            public bool OneClickEdit => false;
+            public Control BeginEdit(TableView tableView, int nRow, int nColumn, ref bool bEditComplete) => new TextBox();
+            public object AcceptEdit(TableView tableView, int nRow, int nColumn, Control control) { throw new FormatException("Not a drive"); }
         }
 
         [Fact]

@@ -116,14 +116,13 @@ namespace ZalteVo
 			else if(_walkingRect.Height < 0)
 				_walkingRect.Height = pageRect.Height;
 
-			// Shifts the drawing origin so the walking rectangle's top-left lands on the page
-			// rectangle's top-left.
-			g.TranslateTransform(pageRect.X - _walkingRect.X, pageRect.Y - _walkingRect.Y);
+			// Shifts the drawing origin so the walking rectangle's top-left, once scaled, lands on
+			// the page rectangle's top-left.
+			g.TranslateTransform(pageRect.X - _walkingRect.X * scaleFactor, pageRect.Y - _walkingRect.Y * scaleFactor);
 
-			// Clip is set before scaling, so it is in unscaled control coordinates while the
-			// drawing is scaled.
-			g.SetClip(_walkingRect);
+			// Clip is set after scaling, so it holds the walking rectangle as it is drawn.
 			g.ScaleTransform(scaleFactor, scaleFactor);
+			g.SetClip(_walkingRect);
 			PaintEventArgs	e = new PaintEventArgs(g, _walkingRect);
 			_control.Print(e);
 			

@@ -224,12 +224,14 @@ namespace ZalteVo
 		/// </summary>
 		public bool BeginEdit(int nRow, int nColumn)
 		{
-			// Bring any control that is edited down in edit mode first, and save the result
+			// Bring any control that is edited down in edit mode first, and save the result; if
+			// that edit was rejected and reopened, it stays the one edit.
 			EndEdit(false);
+			if (_editControl != null)
+				return false;
 				
-			// Throws if the cell at this position is null, because NoEdit is read without a null
-			// check.
-			if (Cells[nRow, nColumn].NoEdit)
+			// A position that holds no cell is not edited.
+			if (Cells[nRow, nColumn] == null || Cells[nRow, nColumn].NoEdit)
 				return false;
 				
 			

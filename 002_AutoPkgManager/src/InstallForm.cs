@@ -252,9 +252,9 @@ namespace AutoPkgManager
                 }
             }
 
-            // Only the first 8 characters of SoftwareVersion are compared, and a shorter string
-            // throws.
-            string[] reqVerBuf = new string[] { _IniData.SoftwareVersion.Substring(0, 8) };
+            // Only the first 8 characters of SoftwareVersion are compared; a shorter one is
+            // compared whole.
+            string[] reqVerBuf = new string[] { _IniData.SoftwareVersion.Substring(0, Math.Min(8, _IniData.SoftwareVersion.Length)) };
             foreach (var item in reqVerBuf)
             {
                 string[] curVerBuf2 = item.Split(new char[] { '.' });

@@ -1067,11 +1067,18 @@ namespace AutoPkgManager
         }
 
         /// <summary>
-        /// Stopped during backup: the install files are not restored, but delete entries have
-        /// already been removed from the install folder. Finish is still reported as true.
+        /// Stopped during backup: the delete entries already moved into the backup are put back
+        /// into the install folder before the backup files are deleted. Finish is reported as true.
         /// </summary>
         private void StopBackUpFile()
         {
+            foreach (FilesInfo fi in _BackupFileInfoList)
+            {
+                if (fi.bIsDelete && fi.bFile)
+                    FileHelp.CopyFile(fi.sBackupPath, fi.sInstallPath.Remove(fi.sInstallPath.LastIndexOfAny(new[] { '\\', '/' })));
+                else if (fi.bIsDelete)
+                    FileHelp.CopyDirectory(fi.sBackupPath, fi.sInstallPath, true);
+            }
             DelBackFiles();
             if (OnInstallFinish != null)
             {

@@ -76,7 +76,8 @@ namespace AutoPkgManager
             }
 
             //获取备份文件数量
-            int nAllFileCount = GetBkupFileCount(bkUpFileInfo);
+            // At least 1, as a record may have none of its install paths left to count.
+            int nAllFileCount = Math.Max(GetBkupFileCount(bkUpFileInfo), 1);
 
             int index = 0;
             int nProcess = 0;
