@@ -1072,11 +1072,11 @@ namespace AutoPkgManager
         /// </summary>
         private void StopBackUpFile()
         {
-            foreach (FilesInfo fi in _BackupFileInfoList)
+            foreach (FilesInfo fi in _BackupFileInfoList.Where(x => x.bIsDelete))
             {
-                if (fi.bIsDelete && fi.bFile)
+                if (fi.bFile)
                     FileHelp.CopyFile(fi.sBackupPath, fi.sInstallPath.Remove(fi.sInstallPath.LastIndexOfAny(new[] { '\\', '/' })));
-                else if (fi.bIsDelete)
+                else
                     FileHelp.CopyDirectory(fi.sBackupPath, fi.sInstallPath, true);
             }
             DelBackFiles();
